@@ -2152,7 +2152,7 @@ namespace seltaRen
                 // A rejected row writes no element but still counts as a structure row.
                 m_xmlWriter.Flush();
                 return new LogEntry(
-                            LogType.error,
+                            LogType.Error,
                             row,
                             "",
                             "type",

@@ -54,31 +54,31 @@ namespace seltaRen {
 
       this.gbUser.Location = new Point(16, 166);
 
-      this.bHelp.BackgroundImage = Resources.button;
+      this.bHelp.BackgroundImage = Properties.Resources.button;
       this.bHelp.FlatAppearance.BorderColor = Color.FromArgb(224, 224, 224);
       this.bHelp.FlatStyle = FlatStyle.Flat;
       this.bHelp.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
       this.bHelp.ForeColor = Color.FromArgb(64,64,64);
 
-      this.bForward.BackgroundImage = Resources.button;
+      this.bForward.BackgroundImage = Properties.Resources.button;
       this.bForward.FlatAppearance.BorderColor = Color.FromArgb(224, 224, 224);
       this.bForward.FlatStyle = FlatStyle.Flat;
       this.bForward.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
       this.bForward.ForeColor = Color.FromArgb(64, 64, 64);
 
-      this.bExit.BackgroundImage = Resources.button;
+      this.bExit.BackgroundImage = Properties.Resources.button;
       this.bExit.FlatAppearance.BorderColor = Color.FromArgb(224, 224, 224);
       this.bExit.FlatStyle = FlatStyle.Flat;
       this.bExit.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
       this.bExit.ForeColor = Color.FromArgb(64, 64, 64);
       
-      this.bPrefs.BackgroundImage = Resources.button;
+      this.bPrefs.BackgroundImage = Properties.Resources.button;
       this.bPrefs.FlatAppearance.BorderColor = Color.FromArgb(224, 224, 224);
       this.bPrefs.FlatStyle = FlatStyle.Flat;
       this.bPrefs.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));
       this.bPrefs.ForeColor = Color.FromArgb(64, 64, 64);
       
-      this.bResetPasswortButton.BackgroundImage = Resources.button;
+      this.bResetPasswortButton.BackgroundImage = Properties.Resources.button;
       this.bResetPasswortButton.FlatAppearance.BorderColor = Color.FromArgb(224, 224, 224);
       this.bResetPasswortButton.FlatStyle = FlatStyle.Flat;
       this.bResetPasswortButton.Font = new Font("Microsoft Sans Serif", 8.25f, FontStyle.Bold, GraphicsUnit.Point, ((byte)(0)));

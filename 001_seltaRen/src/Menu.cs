@@ -7,8 +7,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Timers;
 
-using Utility;
-using Language1;
+using Language;
 
 using seltaRen.Dialogs;
 

@@ -705,7 +705,7 @@ namespace seltaRen
                     pb.Value = pbStart;
                 }
 
-                const int bufSize = Globals.partSize;
+                int bufSize = (int)Globals.partSize;
                 fin = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
 
                 byte[] buf = new byte[bufSize], outData;

@@ -307,7 +307,7 @@ namespace seltaRen
                 myOleDbCommand.ExecuteNonQuery();
                 myOleDbCommand = new OleDbCommand("CREATE TABLE " + tablenameUpdate + " (Datum string, Modus string, AID string, Beschreibung string, 1 string, 2 string, 3 string, 4 string, 5 string, 6 string, 7 string, 8 string, 9 string, PNeu number, PAlt number, PDiff number, PProzent number)", myOleDbConnection);
                 myOleDbCommand.ExecuteNonQuery();
-                myOleDbCommand = new OleDbCommand("CREATE TABLE " + tablenameDelete + " (Datum string, Modus string, AID string, Beschreibung string, 1 string, 2 string, 3 string, 4 string, 5 string, 6 string, 7 string, 8 string, 9 string, PNeu number, PAlt number, PDiff numer, PProzent number)", myOleDbConnection);
+                myOleDbCommand = new OleDbCommand("CREATE TABLE " + tablenameDelete + " (Datum string, Modus string, AID string, Beschreibung string, 1 string, 2 string, 3 string, 4 string, 5 string, 6 string, 7 string, 8 string, 9 string, PNeu number, PAlt number, PDiff number, PProzent number)", myOleDbConnection);
                 myOleDbCommand.ExecuteNonQuery();
 
                 input = File.Open(m_logPath, FileMode.Open, FileAccess.Read);
