@@ -74,6 +74,10 @@ namespace seltaRen
             //copy culture information to progressThread Thread object
             progressThread.CurrentCulture = Thread.CurrentThread.CurrentCulture;
             progressThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
+            // The window handles are made here on the UI thread, so that the load thread's calls
+            // are marshalled to it (under Mono, a control without a handle does not ask its parent).
+            CreateControl();
+            IntPtr noDataHandle = lbNoDataFound.Handle;
             progressThread.Start();
         }
         #endregion
@@ -127,7 +131,7 @@ namespace seltaRen
             {
                 lock (m_refreshJobs)
                 {
-                    string s = this.cbStatus.GetItemText((this.cbStatus.SelectedItem));
+                    string s = Convert.ToString(this.cbStatus.SelectedItem);
                     m_initComplete = false;
                     selriToProgressBar progressBar = new selriToProgressBar(m_settings, this, selriToProgressBar.eDo.LoadJobs);
                     progressBar.ShowDialog();
@@ -935,7 +939,7 @@ namespace seltaRen
             {
                 if (cbSellerBuyer.SelectedIndex >= 0)
                 {
-                    s = (string)this.cbSellerBuyer.GetItemText((this.cbSellerBuyer.SelectedItem));
+                    s = Convert.ToString(this.cbSellerBuyer.SelectedItem);
                     // The bracketed no-selection entry is reported as an empty string, so callers
                     // treat it as "no filter".
                     if (s == "[" + Globals.RessourceHandler.GetString("iNoSelection") + "]")
@@ -958,7 +962,7 @@ namespace seltaRen
             {
                 if (cbStatus.SelectedIndex >= 0)
                 {
-                    s = (string)this.cbStatus.GetItemText((this.cbStatus.SelectedItem));
+                    s = Convert.ToString(this.cbStatus.SelectedItem);
                     if (s == "[" + Globals.RessourceHandler.GetString("iNoSelection") + "]")
                     {
                         s = "";
