@@ -36,7 +36,11 @@ namespace CatalogServer
         /// <summary>Every ARTICLE (BMEcat 1.2) or PRODUCT (2005) with its supplier id.</summary>
         public static List<Article> ReadBmecat(string path)
         {
-            XDocument doc = XDocument.Load(path);
+            // The byte order mark decides the encoding: the client's cleaned catalog is UTF-16
+            // while its declaration still names the source's encoding.
+            XDocument doc;
+            using (StreamReader reader = new StreamReader(path, Encoding.UTF8, true))
+                doc = XDocument.Load(reader);
             List<Article> articles = new List<Article>();
             foreach (XElement a in doc.Descendants().Where(d => d.Name.LocalName == "ARTICLE" || d.Name.LocalName == "PRODUCT"))
             {

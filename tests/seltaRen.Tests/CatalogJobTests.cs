@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CatalogServer;
+using Xunit;
+
+namespace seltaRen.Tests
+{
+    public class CatalogJobTests
+    {
+        /// <summary>A copy of a test catalog in a new folder with a lower-case name.</summary>
+        internal static string Catalog(string name)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "catalogs-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string path = Path.Combine(dir, name);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "testdata", name), path);
+            return path;
+        }
+
+        /// <summary>SelectCatalog's Forward, VerifyCatalog's Forward, and the upload they lead to.</summary>
+        internal static void Upload(Settings settings, TestServer server, string path, bool update = true)
+        {
+            int jobs = server.Server.State.Data.Jobs.Count;
+            SelectCatalog page = new SelectCatalog(null, settings, null);
+            Ui.Drive(() => page.ShowDialog(), 60,
+                () =>
+                {
+                    Ui.Control<TextBox>(page, "tbPath").Text = path;
+                    Ui.Control<ComboBox>(page, "cbMode").SelectedIndex = update ? 0 : 1;
+                    Ui.Click(page, "bForward");
+                    return true;
+                },
+                () =>
+                {
+                    VerifyCatalog verify = Ui.Form<VerifyCatalog>();
+                    if (verify == null || !Ui.Control<Button>(verify, "bForward").Enabled) return false;
+                    Ui.Click(verify, "bForward");
+                    return true;
+                },
+                () => server.Server.State.Data.Jobs.Count > jobs);
+        }
+
+        [Fact]
+        public void SellerUploadsAVerifiedBmecatCatalogAndGetsAJob()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
+
+                Upload(settings, server, Catalog("catalog.xml"));
+
+                JobRecord job = server.Server.State.Data.Jobs.Single();
+                Assert.Equal("waiting-for-seller-commit", job.Status);
+                Assert.Equal("update", job.Mode);
+                Assert.Equal(3, job.New);
+                Assert.Equal(0, job.Update + job.Delete);
+                Assert.Empty(server.Server.State.Data.Transactions);
+            }
+        }
+    }
+}

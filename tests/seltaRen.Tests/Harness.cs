@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Windows.Forms;
+using CatalogServer;
+using Xunit;
+
+namespace seltaRen.Tests
+{
+    /// <summary>The catalog server stand-in, in this process on a free loopback port.</summary>
+    public sealed class TestServer : IDisposable
+    {
+        public readonly Server Server;
+        public readonly string Url, StateDir;
+
+        public TestServer()
+        {
+            StateDir = Path.Combine(Path.GetTempPath(), "seltaren-server-" + Guid.NewGuid().ToString("N"));
+            Server = new Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), StateDir);
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Server.Start("http://127.0.0.1:" + port + "/");
+            Url = "http://127.0.0.1:" + port + "/catman/upload.phtml";
+        }
+
+        public void Dispose()
+        {
+            Server.Stop();
+        }
+    }
+
+    internal static class Session
+    {
+        private static object Call(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            return (T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(target);
+        }
+
+        /// <summary>Settings as the program makes them at a start with a language chosen before.</summary>
+        public static Settings Start(TestServer server)
+        {
+            TestHome.Fresh();
+            Directory.CreateDirectory(Path.Combine(TestHome.Config, "catman"));
+            File.WriteAllText(Path.Combine(TestHome.Config, "catman", "epu.ini"), "[Language]\nLanguage=de\n");
+            Settings settings = new Settings(new string[0]);
+            settings.m_uploadURL = server.Url;
+            settings.m_workFolder = Path.Combine(TestHome.Data, "work");
+            Directory.CreateDirectory(settings.m_workFolder);
+            Globals.LoadRessources(typeof(Login), "seltaRen.Resources");
+            return settings;
+        }
+
+        /// <summary>
+        /// The login steps of Login.getPartnerInfos, through the Login form's own methods: version,
+        /// info, open transactions and the template and eClass downloads. Returns the error or null.
+        /// </summary>
+        public static string LogIn(Settings settings, string user, string password)
+        {
+            Login login = new Login(null, settings);
+            Field<TextBox>(login, "tbUsername").Text = user;
+            Field<TextBox>(login, "tbPassword").Text = password;
+            Call(login, "getCatmanVersion");
+            if (!(bool)Call(login, "loginUser", ""))
+                return Field<Label>(login, "lStatus").Text;
+            string error = Login.getOpenTransactions(settings);
+            if (error != null)
+                return error;
+            System.Collections.Hashtable files = (System.Collections.Hashtable)Call(login, "checkFiles");
+            Field<ProgressBar>(login, "progressBar").Maximum = files.Count;
+            if (!(bool)Call(login, "updateFiles", files))
+                return Field<Label>(login, "lStatus").Text;
+            return null;
+        }
+
+        public static Settings LoggedIn(TestServer server, string user, string password)
+        {
+            Settings settings = Start(server);
+            Assert.Null(LogIn(settings, user, password));
+            return settings;
+        }
+
+        public static PartnerDefinition Partner(Settings settings, string name)
+        {
+            return settings.m_catalogPartner.Cast<PartnerDefinition>().First(p => p.m_name == name);
+        }
+    }
+
+    /// <summary>Drives modal forms the way a user does, from a timer on the UI thread.</summary>
+    internal static class Ui
+    {
+        public static T Form<T>() where T : Form
+        {
+            return Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
+        }
+
+        public static T Control<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).First();
+        }
+
+        /// <summary>
+        /// Clicks the button after the current timer tick, so that a modal form it opens does not
+        /// hold up the next steps.
+        /// </summary>
+        public static void Click(Form form, string name)
+        {
+            Button button = Control<Button>(form, name);
+            form.BeginInvoke(new Action(() => button.PerformClick()));
+        }
+
+        /// <summary>
+        /// Runs start, which shows a modal form, and meanwhile tries each step in turn every
+        /// 100 ms until it returns true. When all are done, the open forms are hidden, which ends
+        /// their ShowDialog calls.
+        /// </summary>
+        public static void Drive(Action start, int seconds, params Func<bool>[] steps)
+        {
+            int next = 0;
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            Exception failure = null;
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                try
+                {
+                    if (next < steps.Length && steps[next]())
+                        next++;
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                    next = steps.Length;
+                }
+                if (next >= steps.Length || DateTime.Now > end)
+                {
+                    timer.Stop();
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                        f.Hide();
+                }
+            };
+            timer.Start();
+            start();
+            timer.Stop();
+            if (failure != null)
+                throw failure;
+            Assert.True(next >= steps.Length, "step " + (next + 1) + " of " + steps.Length + " did not happen in time");
+        }
+    }
+}
