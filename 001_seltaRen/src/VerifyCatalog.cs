@@ -923,6 +923,7 @@ namespace seltaRen
 				{
 					lAction.Text = string.Format(Globals.RessourceHandler.GetMessage("verifyWithErrors")
 							, m_incorrectArticles, m_articleCount);
+					bForward.Enabled=false;
 				}
 				else
 				{
@@ -1877,12 +1878,10 @@ namespace seltaRen
 										bool unitFlagIsEmpty=(cd.flags&CatalogDefinition.flagUnitEmpty)!=0; 
 										
 											// Codes are upper-cased and compared with both keys
-											// and values of the unit map; because of the last
-											// condition, an error is logged only for an empty
-											// value on a definition that does not allow empty
-											// units.
+											// and values of the unit map; an empty value passes
+											// only on a definition that allows empty units.
 											if(!unitMap.ContainsKey(productValue.ToUpper()) 
-												&& !unitMap.ContainsValue(productValue.ToUpper())  && (!unitFlagIsEmpty && productValue.Length==0))
+												&& !unitMap.ContainsValue(productValue.ToUpper())  && !(unitFlagIsEmpty && productValue.Length==0))
 											{
 												string allUnits="";
 											
@@ -2509,7 +2508,7 @@ namespace seltaRen
 									bool unitFlagIsEmpty=(cd.flags&CatalogDefinition.flagUnitEmpty)!=0;
 
 									if(!unitMap.ContainsKey(productValue.ToUpper()) 
-										&& !unitMap.ContainsValue(productValue.ToUpper()) && (!unitFlagIsEmpty && productValue.Length==0))
+										&& !unitMap.ContainsValue(productValue.ToUpper()) && !(unitFlagIsEmpty && productValue.Length==0))
 									{
 										string allUnits="";
 										
