@@ -1033,6 +1033,7 @@ namespace seltaRen
             try
             {
                 getLogGzs();
+                createMdbFileFromChangeLogFile();
                 showChangeLogPathInfo();
                 this.Close();
             }

@@ -116,6 +116,13 @@ namespace seltaRen.Tests
             return (T)form.Controls.Find(name, true).First();
         }
 
+        /// <summary>The text of a message box (a form of Mono's that draws its text itself).</summary>
+        public static string MessageText(Form box)
+        {
+            return string.Join(" ", box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance)
+                .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)));
+        }
+
         /// <summary>
         /// Clicks the button after the current timer tick, so that a modal form it opens does not
         /// hold up the next steps.
@@ -159,9 +166,34 @@ namespace seltaRen.Tests
             timer.Start();
             start();
             timer.Stop();
+            // the form may have closed by itself after the last action
+            while (failure == null && next < steps.Length && steps[next]())
+                next++;
             if (failure != null)
                 throw failure;
             Assert.True(next >= steps.Length, "step " + (next + 1) + " of " + steps.Length + " did not happen in time");
+        }
+    }
+}
+
+namespace seltaRen.Tests
+{
+    internal static class Jobs
+    {
+        /// <summary>The job list as the menu loads it (selriToProgressBar, mode jobdata).</summary>
+        public static Menu Load(Settings settings)
+        {
+            Menu menu = new Menu(null, settings);
+            DateTime shown = DateTime.MaxValue;
+            Ui.Drive(() => menu.ShowDialog(), 60,
+                () => { shown = DateTime.Now; return true; },
+                () => DateTime.Now > shown.AddSeconds(1) && menu.m_initComplete && !Application.OpenForms.OfType<selriToProgressBar>().Any());
+            return menu;
+        }
+
+        public static Job Find(Settings settings, string id)
+        {
+            return Load(settings).m_jobs.Single(j => j.m_id == id);
         }
     }
 }
