@@ -227,7 +227,7 @@ namespace seltaRen
         /// </summary>
         private void buildQueryStringFromSearchMask()
         {
-            string function = ptFunction.GetItemText(ptFunction.SelectedItem);
+            string function = Convert.ToString(ptFunction.SelectedItem);
             m_query = "SELECT a_mode, a_supplier_aid, a_description_short, a_mark_keywords, a_mark_description_short, a_mark_description_long, a_mark_delivery_time, a_mark_remarks, a_mark_order_unit, a_mark_no_cu_per_ou, a_mark_special_treatment_class, a_mark_special_treatment_class_type, a_new_price, a_old_price, a_changed_price_amount, a_changed_price_percent FROM ArticleChangeLog";
             // Clears old values so parameters from an earlier search are not bound again.
             m_queryParameters.Clear();
@@ -271,12 +271,12 @@ namespace seltaRen
             // An empty limit adds no condition, whatever function is selected.
             if (tbLimit.Text != "")
             {
-                if (function.Contains("Search"))
+                if (function.Contains("Suche"))
                 {
                     string pattern = "%" + tbLimit.Text + "%";
                     if (where != "") { where += " AND ("; }
                     where += " a_mode LIKE ?";
-                    where += " OR a_article_id LIKE ?";
+                    where += " OR a_buyer_aid LIKE ?";
                     where += " OR a_supplier_aid LIKE ?";
                     where += " OR a_description_short LIKE ?";
                     where += " OR a_new_price LIKE ?)";

@@ -19,6 +19,18 @@ namespace seltaRen.Tests
             get { return Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData); }
         }
 
+        /// <summary>The repository's root folder, above the test's output folder.</summary>
+        public static string Repository
+        {
+            get
+            {
+                string dir = AppDomain.CurrentDomain.BaseDirectory;
+                while (!Directory.Exists(Path.Combine(dir, "stubs")))
+                    dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+                return dir;
+            }
+        }
+
         public static void Fresh()
         {
             if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME")) || string.IsNullOrEmpty(Environment.GetEnvironmentVariable("XDG_DATA_HOME")))

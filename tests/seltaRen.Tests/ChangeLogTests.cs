@@ -1,0 +1,65 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using CatalogServer;
+using Xunit;
+
+namespace seltaRen.Tests
+{
+    public class ChangeLogTests
+    {
+        /// <summary>
+        /// The first catalog accepted by seller and buyer, then a second one uploaded with
+        /// replace: one article changed, one new, one gone. Returns the second job.
+        /// </summary>
+        internal static Job SecondJob(TestServer server, out Settings seller)
+        {
+            seller = Session.LoggedIn(server, "seller1", "seller-pass1");
+            seller.m_selectedPartner = Session.Partner(seller, "Buyer AG");
+            CatalogJobTests.Upload(seller, server, CatalogJobTests.Catalog("catalog.xml"));
+            string first = server.Server.State.Data.Jobs.Single().Id;
+            Assert.Null(EditJobTests.Act(seller, Jobs.Find(seller, first), "rbAccept", ""));
+            Settings buyer = Session.LoggedIn(server, "buyer1", "buyer-pass1");
+            Assert.Null(EditJobTests.Act(buyer, Jobs.Find(buyer, first), "rbAccept", ""));
+            Assert.Equal("finished", server.Server.State.Data.Jobs.Single().Status);
+
+            seller = Session.LoggedIn(server, "seller1", "seller-pass1");
+            seller.m_selectedPartner = Session.Partner(seller, "Buyer AG");
+            CatalogJobTests.Upload(seller, server, CatalogJobTests.Catalog("catalog2.xml"), false);
+            return Jobs.Find(seller, server.Server.State.Data.Jobs.Last().Id);
+        }
+
+        internal static string Download(Settings settings, Job job)
+        {
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(TestHome.Repository, "stubs", "explorer") + ":" + Environment.GetEnvironmentVariable("PATH"));
+            string log = Path.Combine(settings.m_workFolder, job.m_id + ".log");
+            string chglog = Path.Combine(settings.m_workFolder, job.m_id + ".chglog");
+            selriToProgressBar download = new selriToProgressBar(settings, job.m_log, job.m_chglog, log, chglog, 0, 0, 0, 0);
+            Ui.Drive(() => download.ShowDialog(), 60, () => !download.Visible);
+            return chglog;
+        }
+
+        [Fact]
+        public void ReplaceCountsChangesAgainstTheAcceptedCatalogAndTheLogsDownload()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings seller;
+                Job job = SecondJob(server, out seller);
+                Assert.Equal("replace", job.m_mode);
+                Assert.Equal(new[] { "1", "1", "1" }, new[] { job.m_new, job.m_update, job.m_delete });
+
+                string chglog = Download(seller, job);
+                string[] lines = File.ReadAllLines(chglog);
+                Assert.Equal(4, lines.Length);
+                Assert.Contains(lines, l => l.Split('\t')[1] == "update" && l.Split('\t')[2] == "A-100" && l.Split('\t')[14] == "0.15" && l.Split('\t')[15] == "0.12");
+                Assert.True(File.Exists(chglog.Replace(".chglog", ".log")));
+                Assert.True(File.Exists(chglog.Replace(".chglog", ".archive.zip")));
+                Assert.True(File.Exists(chglog.Replace(".chglog", ".xls")));
+                Assert.True(File.Exists(chglog.Replace(".chglog", ".mdb")));
+            }
+        }
+    }
+}
