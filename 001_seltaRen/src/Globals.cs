@@ -47,6 +47,19 @@ namespace seltaRen
 			return WritePrivateProfileString(section, key, value, filePath);
 		}
         
+		/// <summary>
+		/// Makes the window handles of a control and all its children on the calling (UI) thread.
+		/// Under Mono a control without a handle reports that no Invoke is needed, and a worker
+		/// thread that touches it then makes its handle on that thread, where later Invoke calls
+		/// wait forever.
+		/// </summary>
+		public static void CreateHandles(Control control)
+		{
+			IntPtr handle = control.Handle;
+			foreach (Control child in control.Controls)
+				CreateHandles(child);
+		}
+
 		public static string IniReadString(string section, string key, string def, string filePath)
 		{
 			StringBuilder sb = new StringBuilder(512);

@@ -74,10 +74,7 @@ namespace seltaRen
             //copy culture information to progressThread Thread object
             progressThread.CurrentCulture = Thread.CurrentThread.CurrentCulture;
             progressThread.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
-            // The window handles are made here on the UI thread, so that the load thread's calls
-            // are marshalled to it (under Mono, a control without a handle does not ask its parent).
-            CreateControl();
-            IntPtr noDataHandle = lbNoDataFound.Handle;
+            Globals.CreateHandles(this);
             progressThread.Start();
         }
         #endregion

@@ -83,6 +83,7 @@ namespace seltaRen
             tbLimit.Text = "";
             // Enter in the limit box starts a search, the same as the search button.
             tbLimit.KeyPress += new KeyPressEventHandler(tbLimit_KeyPress);
+            Globals.CreateHandles(this);
         }
 
         //===========================================================================================
@@ -144,7 +145,7 @@ namespace seltaRen
 
                     tbErrorLog.Text = sLog;
                     tr.Close();
-                    run.Abort();
+                    endProgressBar(run);
                 }
                 else
                 {
@@ -377,7 +378,7 @@ namespace seltaRen
 
                         // The group box title shows how many rows were loaded.
                         gbLog.Text = Globals.RessourceHandler.GetMessage("changeLog") + " (" + objDataSet.Tables[0].Rows.Count.ToString() + " " + Globals.RessourceHandler.GetMessage("displayedEntries") + ")";
-                        run.Abort();
+                        endProgressBar(run);
                     }
                 }
                 catch (Exception ex)
@@ -396,7 +397,25 @@ namespace seltaRen
         private void showProgressBar()
         {
             selriToProgressBar prog = new selriToProgressBar();
+            m_progressBar = prog;
             prog.ShowDialog();
+        }
+
+        private selriToProgressBar m_progressBar;
+
+        /// <summary>
+        /// Closes the window of a showProgressBar thread and waits for the thread to end. Under
+        /// Mono, aborting that thread while it draws its window leaves the display broken.
+        /// </summary>
+        private void endProgressBar(Thread run)
+        {
+            while (!run.Join(50))
+            {
+                selriToProgressBar prog = m_progressBar;
+                if (prog != null && prog.IsHandleCreated)
+                    prog.BeginInvoke(new MethodInvoker(prog.Close));
+            }
+            m_progressBar = null;
         }
 
         /// <summary>

@@ -99,6 +99,7 @@ namespace seltaRen
             progressBar.Value = 0;
 
             // Transfer starten
+            Globals.CreateHandles(this);
             m_tUpload = new Thread(new ThreadStart(uploadCatalog));
             m_tUpload.CurrentCulture = Thread.CurrentThread.CurrentCulture;
             m_tUpload.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;

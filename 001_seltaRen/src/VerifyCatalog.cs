@@ -149,6 +149,7 @@ namespace seltaRen
 			m_tVerify.CurrentCulture=Thread.CurrentThread.CurrentCulture;
 			m_tVerify.CurrentUICulture=Thread.CurrentThread.CurrentUICulture;
 			// Verification starts as soon as the form is created, before it is shown.
+			Globals.CreateHandles(this);
 			m_tVerify.Start();
 			bAbort.Visible=true;
 			pbExportLog.Enabled = false;

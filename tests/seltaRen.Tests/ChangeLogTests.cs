@@ -61,5 +61,68 @@ namespace seltaRen.Tests
                 Assert.True(File.Exists(chglog.Replace(".chglog", ".mdb")));
             }
         }
+    
+
+        /// <summary>
+        /// The aids ShowLog lists for the given filter settings, through its own query building
+        /// and grid filling (what its search button runs).
+        /// </summary>
+        private static string[] Search(ShowLog view, bool isNew, bool update, bool delete, int function, string limit)
+        {
+            Ui.Control<CheckBox>(view, "cbNew").Checked = isNew;
+            Ui.Control<CheckBox>(view, "cbUpdate").Checked = update;
+            Ui.Control<CheckBox>(view, "cbDelete").Checked = delete;
+            Ui.Control<ComboBox>(view, "ptFunction").SelectedIndex = function;
+            Ui.Control<TextBox>(view, "tbLimit").Text = limit;
+            Session.Call(view, "buildQueryStringFromSearchMask");
+            Session.Call(view, "fillDataGrid", Session.Field<string>(view, "m_query"));
+            DataTable now = (DataTable)Ui.Control<DataGridView>(view, "dataGridView").DataSource;
+            return now.Rows.Cast<DataRow>().Select(r => (string)r["a_supplier_aid"]).OrderBy(a => a).ToArray();
+        }
+
+        [Fact]
+        public void ShowLogFiltersByModeFindsArticlesAndSelectsByPriceLimits()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings seller;
+                Job job = SecondJob(server, out seller);
+                ShowLog view = new ShowLog(Download(seller, job), true, seller);
+                string[][] expected =
+                {
+                    new[] { "A-100", "A-200", "A-400" },   // all modes
+                    new[] { "A-100" },                     // update only
+                    new[] { "A-400" },                     // search by number
+                    new[] { "A-400" },                     // search by part of the text
+                    new[] { "A-100" },                     // old price >= 0.1
+                    new[] { "A-200", "A-400" },            // old price <= 0.06
+                    new[] { "A-100" },                     // change >= 20 %
+                };
+                object[][] filters =
+                {
+                    null,
+                    new object[] { false, true, false, 0, "" },
+                    new object[] { true, true, true, 0, "A-4" },
+                    new object[] { true, true, true, 0, "uebel" },
+                    new object[] { true, true, true, 1, "0.1" },
+                    new object[] { true, true, true, 2, "0.06" },
+                    new object[] { true, true, true, 1, "20%" },
+                };
+                string[][] seen = new string[expected.Length][];
+                Ui.Drive(() => view.ShowDialog(), 60,
+                    () => Ui.Control<DataGridView>(view, "dataGridView").DataSource != null,
+                    () =>
+                    {
+                        for (int k = 0; k < expected.Length; k++)
+                        {
+                            object[] f = filters[k] ?? new object[] { true, true, true, 0, "" };
+                            seen[k] = Search(view, (bool)f[0], (bool)f[1], (bool)f[2], (int)f[3], (string)f[4]);
+                        }
+                        return true;
+                    });
+                for (int k = 0; k < expected.Length; k++)
+                    Assert.Equal(expected[k], seen[k]);
+            }
+        }
     }
 }

@@ -37,11 +37,11 @@ namespace seltaRen.Tests
 
     internal static class Session
     {
-        private static object Call(object target, string method, params object[] args)
+        public static object Call(object target, string method, params object[] args)
         {
             try
             {
-                return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+                return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
             }
             catch (TargetInvocationException e)
             {
@@ -57,12 +57,14 @@ namespace seltaRen.Tests
         /// <summary>Settings as the program makes them at a start with a language chosen before.</summary>
         public static Settings Start(TestServer server)
         {
+            // as Startup.Main does: the forms' worker threads set controls directly
+            Control.CheckForIllegalCrossThreadCalls = false;
             TestHome.Fresh();
             Directory.CreateDirectory(Path.Combine(TestHome.Config, "catman"));
             File.WriteAllText(Path.Combine(TestHome.Config, "catman", "epu.ini"), "[Language]\nLanguage=de\n");
             Settings settings = new Settings(new string[0]);
             settings.m_uploadURL = server.Url;
-            settings.m_workFolder = Path.Combine(TestHome.Data, "work");
+            settings.m_workFolder = Path.Combine(TestHome.Data, "work-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(settings.m_workFolder);
             Globals.LoadRessources(typeof(Login), "seltaRen.Resources");
             return settings;
