@@ -33,7 +33,7 @@ namespace CatalogServer
         private const int LogPartSize = 64 * 1024;
         private static readonly string[] Terminal = { "finished", "seller-rejected", "buyer-rejected", "canceled-by-seller", "canceled-by-dig", "canceled-by-timeout", "expired", "superseded" };
 
-        private readonly HttpListener m_listener = new HttpListener();
+        private HttpListener m_listener;
         private readonly object m_lock = new object();
         public readonly ServerState State;
 
@@ -42,8 +42,12 @@ namespace CatalogServer
             State = new ServerState(dataDir, stateDir);
         }
 
+        /// <summary>Raised when a part of an upload has been stored, with its number.</summary>
+        public event Action<Transaction, int> PartReceived;
+
         public void Start(string prefix)
         {
+            m_listener = new HttpListener();
             m_listener.Prefixes.Add(prefix);
             m_listener.Start();
             m_listener.BeginGetContext(OnRequest, null);
@@ -444,6 +448,8 @@ namespace CatalogServer
             File.WriteAllBytes(Path.Combine(State.Dir("parts", t.Id), part + ".bin"), payload);
             if (!t.Received.Contains(part))
                 t.Received.Add(part);
+            if (PartReceived != null)
+                PartReceived(t, part);
             t.CatalogMode = q["catalogmode"] == "replace" ? "replace" : "update";
             t.Delay = q["delay"] ?? "";
             if (t.Received.Count == t.Parts)

@@ -15,7 +15,7 @@ namespace seltaRen.Tests
     public sealed class TestServer : IDisposable
     {
         public readonly Server Server;
-        public readonly string Url, StateDir;
+        public readonly string Url, StateDir, Prefix;
 
         public TestServer()
         {
@@ -25,7 +25,8 @@ namespace seltaRen.Tests
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Server.Start("http://127.0.0.1:" + port + "/");
+            Prefix = "http://127.0.0.1:" + port + "/";
+            Server.Start(Prefix);
             Url = "http://127.0.0.1:" + port + "/catman/upload.phtml";
         }
 
