@@ -356,13 +356,12 @@ namespace seltaRen
             if (Settings.isUnattendedUpload())
             {
                 settings.m_pathCatalog = Settings.getParam(Settings.CommandKeys.CatalogPath);
-                settings.m_update = !"replace".Equals(Settings.getParam(Settings.CommandKeys.UploadMode));
+                settings.m_update = !(Settings.hasParam(Settings.CommandKeys.UploadMode) && "replace".Equals(Settings.getParam(Settings.CommandKeys.UploadMode)));
                 if (!File.Exists(settings.m_pathCatalog))
                 {
                     Globals.WriteLogForEmail("catalog file not found : " + settings.m_pathCatalog);
                     settings.sendEMailLog(false);
-                    Application.Exit();
-                    return;
+                    Environment.Exit(0);
                 }
                 VerifyCatalog vc = new VerifyCatalog(this, settings, mainMenu);
                 vc.enableCommandLineMode();

@@ -577,7 +577,9 @@ namespace seltaRen
                     m_settings.renameCatalogFile();
 
                     Thread.Sleep(3000);
-                    Application.Exit();
+                    // Ends the process: under Mono, Application.Exit on this worker thread leaves the
+                    // modal pages of the UI thread open.
+                    Environment.Exit(0);
                 }
             }
         }

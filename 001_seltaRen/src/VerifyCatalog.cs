@@ -948,7 +948,9 @@ namespace seltaRen
                     Globals.WriteLogForEmail("file error : " + ex.Message);
                     Globals.WriteLogForEmail(ex.StackTrace);
                     m_settings.sendEMailLog(false);
-                    Application.Exit();
+                    // Ends the process: under Mono, Application.Exit on this worker thread leaves the
+                    // modal pages of the UI thread open.
+                    Environment.Exit(0);
                 }
                 else
                 {
@@ -972,7 +974,9 @@ namespace seltaRen
 				{
 					Globals.WriteLogForEmail("verify failed");
 					m_settings.sendEMailLog(false);
-					Application.Exit();
+					// Ends the process: under Mono, Application.Exit on this worker thread leaves the
+					// modal pages of the UI thread open.
+					Environment.Exit(0);
 				}
 			}
 		}

@@ -427,7 +427,7 @@ namespace CatalogServer
             Profile p = ProfileOf(user, ulong.Parse(Tag(fragment, "PARTNER")));
             Transaction t = new Transaction
             {
-                Id = "T" + DateTime.Now.ToString("yyyyMMdd") + "-" + (State.Data.NextTransaction++).ToString("0000"),
+                Id = "T" + DateTime.Now.ToString("yyyyMMdd-HHmmss") + "-" + (State.Data.NextTransaction++).ToString("0000"),
                 User = user.Name, PartnerId = p.Id, Hash = Tag(fragment, "HASH").ToLowerInvariant(), Parts = int.Parse(Tag(fragment, "PARTS")),
                 FileName = Tag(fragment, "FILENAME"), FileType = Tag(fragment, "FILETYPE"), Created = Now()
             };
