@@ -10,8 +10,15 @@ namespace seltaRen.Tests
         /// <summary>Verifies the catalog as SelectCatalog starts it; returns the log rows and whether Forward is on.</summary>
         internal static List<string[]> Verify(Settings settings, string path, out bool forward)
         {
+            string action;
+            return Verify(settings, path, out forward, out action);
+        }
+
+        internal static List<string[]> Verify(Settings settings, string path, out bool forward, out string action)
+        {
             List<string[]> rows = null;
             bool canGoOn = false;
+            string text = null;
             SelectCatalog page = new SelectCatalog(null, settings, null);
             Ui.Drive(() => page.ShowDialog(), 60,
                 () =>
@@ -27,9 +34,11 @@ namespace seltaRen.Tests
                     rows = Ui.Control<ListView>(verify, "lvProtokoll").Items.Cast<ListViewItem>()
                         .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToList();
                     canGoOn = Ui.Control<Button>(verify, "bForward").Enabled;
+                    text = Ui.Control<Label>(verify, "lAction").Text;
                     return true;
                 });
             forward = canGoOn;
+            action = text;
             return rows;
         }
 
