@@ -126,6 +126,31 @@ namespace seltaRen.Tests
                 .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)));
         }
 
+        /// <summary>Runs action while closing every message box it shows; returns their texts.</summary>
+        public static List<string> Answering(Action action)
+        {
+            List<string> texts = new List<string>();
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
+                {
+                    texts.Add(MessageText(box));
+                    box.Close();
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Stop();
+            }
+            return texts;
+        }
+
         /// <summary>
         /// Clicks the button after the current timer tick, so that a modal form it opens does not
         /// hold up the next steps.

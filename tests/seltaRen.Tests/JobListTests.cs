@@ -1,0 +1,59 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace seltaRen.Tests
+{
+    public class JobListTests
+    {
+        private static string[][] Rows(Menu menu)
+        {
+            return Ui.Control<ListView>(menu, "liJobView").Items.Cast<ListViewItem>()
+                .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
+        }
+
+        [Fact]
+        public void TheMenuListsOpenAndFinishedJobsWithPartnerAndLocalizedStatus()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
+                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
+                settings.m_selectedPartner = Session.Partner(settings, "Second Buyer KG");
+                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
+                string aborted = server.Server.State.Data.Jobs.Last().Id;
+                Assert.Null(EditJobTests.Act(settings, Jobs.Find(settings, aborted), "rbAbort", ""));
+
+                Menu menu = new Menu(null, settings);
+                string[][] open = null, finished = null;
+                DateTime next = DateTime.MaxValue;
+                Func<bool> loaded = () => DateTime.Now > next && menu.m_initComplete && !Application.OpenForms.OfType<selriToProgressBar>().Any();
+                Ui.Drive(() => menu.ShowDialog(), 60,
+                    () => { next = DateTime.Now.AddSeconds(1); return true; },
+                    () =>
+                    {
+                        if (!loaded()) return false;
+                        open = Rows(menu);
+                        Ui.Control<ComboBox>(menu, "cbJobs").SelectedIndex = 1;
+                        next = DateTime.Now.AddSeconds(1);
+                        return true;
+                    },
+                    () =>
+                    {
+                        if (!loaded()) return false;
+                        finished = Rows(menu);
+                        return true;
+                    });
+
+                // columns: date, partner, mode, status, job id
+                string[] row = Assert.Single(open);
+                Assert.Equal("Buyer AG", row[1]);
+                Assert.Equal(Globals.RessourceHandler.GetMessage("waitingForSellerCommit"), row[3]);
+                row = Assert.Single(finished);
+                Assert.Equal(new[] { "Second Buyer KG", Globals.RessourceHandler.GetMessage("sellerCanceled"), aborted }, new[] { row[1], row[3], row[4] });
+            }
+        }
+    }
+}
