@@ -1012,8 +1012,13 @@ namespace seltaRen
                 }
 
                 uploadZippedPictures(imgLists);
-                MessageBox.Show("The upload was successful.", "Sucess", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                this.Close();
+                // Shown on the form's own thread: under Mono a message box opened by this worker
+                // thread can hang the display.
+                this.Invoke(new MethodInvoker(delegate
+                {
+                    MessageBox.Show("The upload was successful.", "Sucess", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                    this.Close();
+                }));
 
             }
             catch (Exception ex)

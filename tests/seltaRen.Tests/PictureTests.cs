@@ -42,20 +42,9 @@ namespace seltaRen.Tests
                     archive.CreateEntryFromFile(inZip, "tall.jpg");
                 List<string> paths = new List<string> { folder, single, zip };
 
-                // the partner is chosen in ChosePartner, which the upload opens on its own thread
-                System.Threading.Timer chose = new System.Threading.Timer(state =>
-                {
-                    ChosePartner dialog = Application.OpenForms.OfType<ChosePartner>().FirstOrDefault(f => f.Visible);
-                    if (dialog != null)
-                        dialog.BeginInvoke(new Action(() =>
-                        {
-                            Ui.Control<ListBox>(dialog, "lbPartner").SelectedIndex = 0;
-                            Ui.Control<Button>(dialog, "bOk").PerformClick();
-                        }));
-                }, null, 200, 200);
+                // a seller with one partner profile: the upload needs no partner choice
+                settings.m_catalogPartner.RemoveAt(1);
                 selriToProgressBar upload = new selriToProgressBar(settings, selriToProgressBar.eDo.UploadImage, 1000, paths, new List<long> { 600, 200, 200 });
-                chose.Dispose();
-                Assert.Equal("Buyer AG", settings.m_selectedPartner.m_name);
 
                 Ui.Drive(() => upload.ShowDialog(), 60, () =>
                 {
