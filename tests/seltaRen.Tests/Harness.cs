@@ -111,7 +111,7 @@ namespace seltaRen.Tests
     {
         public static T Form<T>() where T : Form
         {
-            return Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible);
+            return Application.OpenForms.OfType<T>().LastOrDefault(f => f.Visible && f.IsHandleCreated && !f.IsDisposed);
         }
 
         public static T Control<T>(Form form, string name) where T : Control
@@ -192,8 +192,15 @@ namespace seltaRen.Tests
                 }
             };
             timer.Start();
-            start();
-            timer.Stop();
+            try
+            {
+                start();
+            }
+            finally
+            {
+                timer.Stop();
+                timer.Dispose();
+            }
             // the form may have closed by itself after the last action
             while (failure == null && next < steps.Length && steps[next]())
                 next++;

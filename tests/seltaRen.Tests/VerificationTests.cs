@@ -30,7 +30,7 @@ namespace seltaRen.Tests
                 () =>
                 {
                     VerifyCatalog verify = Ui.Form<VerifyCatalog>();
-                    if (verify == null || Ui.Control<Button>(verify, "bAbort").Visible) return false;
+                    if (verify == null || Session.Field<System.Threading.Thread>(verify, "m_tVerify").IsAlive) return false;
                     rows = Ui.Control<ListView>(verify, "lvProtokoll").Items.Cast<ListViewItem>()
                         .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToList();
                     canGoOn = Ui.Control<Button>(verify, "bForward").Enabled;
