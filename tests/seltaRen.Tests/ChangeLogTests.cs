@@ -33,7 +33,6 @@ namespace seltaRen.Tests
 
         internal static string Download(Settings settings, Job job)
         {
-            Environment.SetEnvironmentVariable("PATH", Path.Combine(TestHome.Repository, "stubs", "explorer") + ":" + Environment.GetEnvironmentVariable("PATH"));
             string log = Path.Combine(settings.m_workFolder, job.m_id + ".log");
             string chglog = Path.Combine(settings.m_workFolder, job.m_id + ".chglog");
             selriToProgressBar download = new selriToProgressBar(settings, job.m_log, job.m_chglog, log, chglog, 0, 0, 0, 0);
@@ -122,6 +121,49 @@ namespace seltaRen.Tests
                     });
                 for (int k = 0; k < expected.Length; k++)
                     Assert.Equal(expected[k], seen[k]);
+            }
+        }
+
+        /// <summary>
+        /// Answers the save dialog that the export opens on its worker thread: Mono's own file
+        /// dialog form, with a file name box and a save button.
+        /// </summary>
+        private static bool SaveAs(string path)
+        {
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm");
+            if (dialog == null)
+                return false;
+            Control[] all = dialog.Controls.Cast<Control>().ToArray();
+            ComboBox name = all.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+            Button save = all.OfType<Button>().First(b => b.Text == "Save");
+            dialog.BeginInvoke(new Action(() => { name.Text = path; save.PerformClick(); }));
+            return true;
+        }
+
+        [Fact]
+        public void ExportWritesTheChangeLogAsAWorkbookWithASheetPerMode()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings seller;
+                Job job = SecondJob(server, out seller);
+                ShowLog view = new ShowLog(Download(seller, job), true, seller);
+                string xls = Path.Combine(seller.m_workFolder, "export.xls");
+                Ui.Drive(() => view.ShowDialog(), 60,
+                    () => Ui.Control<DataGridView>(view, "dataGridView").DataSource != null,
+                    () => { Ui.Click(view, "pbExport"); return true; },
+                    () => SaveAs(xls),
+                    () => File.Exists(xls) && !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible));
+                using (FileStream file = File.OpenRead(xls))
+                {
+                    NPOI.HSSF.UserModel.HSSFWorkbook book = new NPOI.HSSF.UserModel.HSSFWorkbook(file);
+                    Assert.Equal("Datum", book.GetSheet("new1").GetRow(0).GetCell(0).StringCellValue);
+                    NPOI.SS.UserModel.IRow update = book.GetSheet("update1").GetRow(1);
+                    Assert.Equal(new[] { "update", "A-100" }, new[] { update.GetCell(1).StringCellValue, update.GetCell(2).StringCellValue });
+                    Assert.Equal(0.15, update.GetCell(13).NumericCellValue, 3);
+                    Assert.Equal("A-400", book.GetSheet("new1").GetRow(1).GetCell(2).StringCellValue);
+                    Assert.Equal("A-200", book.GetSheet("delete1").GetRow(1).GetCell(2).StringCellValue);
+                }
             }
         }
     }

@@ -21,13 +21,19 @@ namespace seltaRen.Tests
         {
             StateDir = Path.Combine(Path.GetTempPath(), "seltaren-server-" + Guid.NewGuid().ToString("N"));
             Server = new Server(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"), StateDir);
+            Prefix = FreePrefix();
+            Server.Start(Prefix);
+            Url = Prefix + "catman/upload.phtml";
+        }
+
+        /// <summary>An http prefix on a free loopback port.</summary>
+        public static string FreePrefix()
+        {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             int port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Prefix = "http://127.0.0.1:" + port + "/";
-            Server.Start(Prefix);
-            Url = "http://127.0.0.1:" + port + "/catman/upload.phtml";
+            return "http://127.0.0.1:" + port + "/";
         }
 
         public void Dispose()
@@ -60,6 +66,9 @@ namespace seltaRen.Tests
         {
             // as Startup.Main does: the forms' worker threads set controls directly
             Control.CheckForIllegalCrossThreadCalls = false;
+            // as start.sh does: the explorer stand-in on the PATH
+            if (!Environment.GetEnvironmentVariable("PATH").Contains("stubs/explorer"))
+                Environment.SetEnvironmentVariable("PATH", Path.Combine(TestHome.Repository, "stubs", "explorer") + ":" + Environment.GetEnvironmentVariable("PATH"));
             TestHome.Fresh();
             Directory.CreateDirectory(Path.Combine(TestHome.Config, "catman"));
             File.WriteAllText(Path.Combine(TestHome.Config, "catman", "epu.ini"), "[Language]\nLanguage=de\n");
@@ -222,7 +231,7 @@ namespace seltaRen.Tests
             DateTime shown = DateTime.MaxValue;
             Ui.Drive(() => menu.ShowDialog(), 60,
                 () => { shown = DateTime.Now; return true; },
-                () => DateTime.Now > shown.AddSeconds(1) && menu.m_initComplete && !Application.OpenForms.OfType<selriToProgressBar>().Any());
+                () => DateTime.Now > shown.AddSeconds(1) && menu.m_initComplete && !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible));
             return menu;
         }
 
