@@ -134,9 +134,9 @@ namespace seltaRen
             //
             // pbShowLog, pbErrorLog, pbDownloadLog
             //
-            InitializeButton(this.pbShowLog, "pbShowLog", "Änderungsprotokoll", 16, 200);
-            InitializeButton(this.pbErrorLog, "pbErrorLog", "Fehlerprotokoll", 220, 200);
-            InitializeButton(this.pbDownloadLog, "pbDownloadLog", "Protokolle herunterladen", 424, 200);
+            Globals.InitializeButton(this.pbShowLog, "pbShowLog", "Änderungsprotokoll", 16, 200, 192, 0);
+            Globals.InitializeButton(this.pbErrorLog, "pbErrorLog", "Fehlerprotokoll", 220, 200, 192, 1);
+            Globals.InitializeButton(this.pbDownloadLog, "pbDownloadLog", "Protokolle herunterladen", 424, 200, 192, 2);
             this.pbShowLog.Click += new System.EventHandler(this.pbShowLog_Click);
             this.pbErrorLog.Click += new System.EventHandler(this.pbErrorLog_Click);
             this.pbDownloadLog.Click += new System.EventHandler(this.pbDownloadLog_Click);
@@ -171,7 +171,7 @@ namespace seltaRen
             //
             // bForward
             //
-            InitializeButton(this.bForward, "bForward", "&Ausführen", 424, 345);
+            Globals.InitializeButton(this.bForward, "bForward", "&Ausführen", 424, 345, 192, 3);
             this.bForward.Click += new System.EventHandler(this.bForward_Click);
             //
             // EditJob
@@ -199,19 +199,6 @@ namespace seltaRen
             this.Load += new System.EventHandler(this.EditJob_Load);
             this.gbJob.ResumeLayout(false);
             this.ResumeLayout(false);
-        }
-
-        private static void InitializeButton(Button button, string name, string text, int x, int y)
-        {
-            button.BackgroundImage = global::seltaRen.Properties.Resources.button;
-            button.FlatAppearance.BorderColor = System.Drawing.Color.FromArgb(224, 224, 224);
-            button.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            button.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            button.ForeColor = Color.Black;
-            button.Location = new System.Drawing.Point(x, y);
-            button.Name = name;
-            button.Size = new System.Drawing.Size(192, 33);
-            button.Text = text;
         }
         #endregion
 

@@ -60,6 +60,21 @@ namespace seltaRen
 				CreateHandles(child);
 		}
 
+		/// <summary>A flat button with the button background, as the wizard pages draw them.</summary>
+		public static void InitializeButton(Button button, string name, string text, int x, int y, int width, int tabIndex)
+		{
+			button.BackgroundImage = global::seltaRen.Properties.Resources.button;
+			button.FlatAppearance.BorderColor = System.Drawing.Color.FromArgb(224, 224, 224);
+			button.FlatStyle = FlatStyle.Flat;
+			button.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			button.ForeColor = System.Drawing.Color.Black;
+			button.Location = new System.Drawing.Point(x, y);
+			button.Name = name;
+			button.Size = new System.Drawing.Size(width, 33);
+			button.TabIndex = tabIndex;
+			button.Text = text;
+		}
+
 		public static string IniReadString(string section, string key, string def, string filePath)
 		{
 			StringBuilder sb = new StringBuilder(512);

@@ -97,10 +97,10 @@ namespace seltaRen
             //
             // bHelp, bBack, bForward, bExit
             //
-            InitializeButton(this.bHelp, "bHelp", "&Hilfe", 13, 7);
-            InitializeButton(this.bBack, "bBack", "<< &Zurück", 576, 6);
-            InitializeButton(this.bForward, "bForward", "&Weiter >>", 704, 4);
-            InitializeButton(this.bExit, "bExit", "&Beenden", 883, 5);
+            Globals.InitializeButton(this.bHelp, "bHelp", "&Hilfe", 13, 655, 120, 7);
+            Globals.InitializeButton(this.bBack, "bBack", "<< &Zurück", 576, 655, 120, 6);
+            Globals.InitializeButton(this.bForward, "bForward", "&Weiter >>", 704, 655, 120, 4);
+            Globals.InitializeButton(this.bExit, "bExit", "&Beenden", 883, 655, 120, 5);
             this.bBack.Click += new System.EventHandler(this.bBack_Click);
             this.bForward.Click += new System.EventHandler(this.bForward_Click);
             this.bExit.Click += new System.EventHandler(this.bExit_Click);
@@ -179,20 +179,6 @@ namespace seltaRen
             this.Load += new System.EventHandler(this.ResumeTransaction_Load);
             this.gbOpenTransfers.ResumeLayout(false);
             this.ResumeLayout(false);
-        }
-
-        private static void InitializeButton(Button button, string name, string text, int x, int tabIndex)
-        {
-            button.BackgroundImage = global::seltaRen.Properties.Resources.button;
-            button.FlatAppearance.BorderColor = System.Drawing.Color.FromArgb(224, 224, 224);
-            button.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            button.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            button.ForeColor = Color.Black;
-            button.Location = new System.Drawing.Point(x, 655);
-            button.Name = name;
-            button.Size = new System.Drawing.Size(120, 33);
-            button.TabIndex = tabIndex;
-            button.Text = text;
         }
         #endregion
 

@@ -19,8 +19,11 @@ namespace seltaRen.Tests
             return path;
         }
 
-        /// <summary>SelectCatalog's Forward, VerifyCatalog's Forward, and the upload they lead to.</summary>
-        internal static void Upload(Settings settings, TestServer server, string path, bool update = true)
+        /// <summary>
+        /// SelectCatalog's Forward, VerifyCatalog's Forward, and the upload they lead to, until
+        /// there is a new job or until done.
+        /// </summary>
+        internal static void Upload(Settings settings, TestServer server, string path, bool update = true, Func<bool> done = null)
         {
             int jobs = server.Server.State.Data.Jobs.Count;
             SelectCatalog page = new SelectCatalog(null, settings, null);
@@ -39,7 +42,7 @@ namespace seltaRen.Tests
                     Ui.Click(verify, "bForward");
                     return true;
                 },
-                () => server.Server.State.Data.Jobs.Count > jobs);
+                done ?? (() => server.Server.State.Data.Jobs.Count > jobs));
         }
 
         [Fact]

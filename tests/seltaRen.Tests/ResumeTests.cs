@@ -46,17 +46,8 @@ namespace seltaRen.Tests
                 };
 
                 // the connection breaks after the first part
-                SelectCatalog page = new SelectCatalog(null, settings, null);
-                Ui.Drive(() => page.ShowDialog(), 120,
-                    () => { Ui.Control<TextBox>(page, "tbPath").Text = LargeCatalog(); Ui.Click(page, "bForward"); return true; },
-                    () =>
-                    {
-                        VerifyCatalog verify = Ui.Form<VerifyCatalog>();
-                        if (verify == null || !Ui.Control<Button>(verify, "bForward").Enabled) return false;
-                        Ui.Click(verify, "bForward");
-                        return true;
-                    },
-                    () => { UploadCatalog upload = Ui.Form<UploadCatalog>(); return upload != null && !Ui.Control<Button>(upload, "bAbort").Visible; });
+                CatalogJobTests.Upload(settings, server, LargeCatalog(), true,
+                    () => { UploadCatalog upload = Ui.Form<UploadCatalog>(); return upload != null && !Session.Field<System.Threading.Thread>(upload, "m_tUpload").IsAlive; });
                 Transaction open = server.Server.State.Data.Transactions.Single();
                 Assert.True(open.Parts >= 3);
                 server.Server.Start(server.Prefix);
