@@ -231,8 +231,14 @@ namespace seltaRen.Tests
             DateTime shown = DateTime.MaxValue;
             Ui.Drive(() => menu.ShowDialog(), 60,
                 () => { shown = DateTime.Now; return true; },
-                () => DateTime.Now > shown.AddSeconds(1) && menu.m_initComplete && !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible));
+                () => DateTime.Now > shown.AddSeconds(1) && Loaded(menu));
             return menu;
+        }
+
+        /// <summary>The menu has loaded its jobs and no progress window is showing.</summary>
+        public static bool Loaded(Menu menu)
+        {
+            return menu.m_initComplete && !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible);
         }
 
         public static Job Find(Settings settings, string id)

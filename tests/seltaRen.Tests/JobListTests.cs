@@ -29,7 +29,7 @@ namespace seltaRen.Tests
                 Menu menu = new Menu(null, settings);
                 string[][] open = null, finished = null;
                 DateTime next = DateTime.MaxValue;
-                Func<bool> loaded = () => DateTime.Now > next && menu.m_initComplete && !Application.OpenForms.OfType<selriToProgressBar>().Any();
+                Func<bool> loaded = () => DateTime.Now > next && Jobs.Loaded(menu);
                 Ui.Drive(() => menu.ShowDialog(), 60,
                     () => { next = DateTime.Now.AddSeconds(1); return true; },
                     () =>
