@@ -94,6 +94,29 @@ namespace seltaRen
 		{
 			return (MessageBox.Show(RessourceHandler.GetMessage("dlgExitLong"), RessourceHandler.GetMessage("dlgExitShort"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes);
 		}		
+
+		/// <summary>
+		/// Ends the program as Application.Exit does on Windows. Under Mono, Application.Exit ends
+		/// only the innermost of the pages' nested ShowDialog loops, and the process goes on.
+		/// </summary>
+		public static void exitApplication()
+		{
+			System.ComponentModel.CancelEventArgs e = new System.ComponentModel.CancelEventArgs();
+			Application.Exit(e);
+			if (!e.Cancel)
+				Environment.Exit(0);
+		}
+
+		/// <summary>
+		/// Shows a page again that a later page hid. Under Mono, ShowDialog disables the other open
+		/// forms and enables them again only when the dialog is closed, not when it is hidden, as the
+		/// pages are; Windows enables them when the hidden dialog's loop ends.
+		/// </summary>
+		public static void showPageAgain(Form page)
+		{
+			page.Enabled = true;
+			page.Show();
+		}
 		
 		public static bool isExcelFile(string filename)
 		{

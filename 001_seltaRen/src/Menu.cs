@@ -534,7 +534,7 @@ namespace seltaRen
         private void bExit_Click(object sender, System.EventArgs e)
         {
             if (Globals.queryExit())
-                Application.Exit();
+                Globals.exitApplication();
         }
 
         private void bPrefs_Click(object sender, System.EventArgs e)
@@ -1011,7 +1011,7 @@ namespace seltaRen
             if (loginForm != null)
             {
                 this.Hide();
-                loginForm.Show();
+                Globals.showPageAgain(loginForm);
             }
         }
 

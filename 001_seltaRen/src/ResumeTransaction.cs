@@ -192,7 +192,7 @@ namespace seltaRen
         private void bExit_Click(object sender, System.EventArgs e)
         {
             if (Globals.queryExit())
-                Application.Exit();
+                Globals.exitApplication();
         }
 
         private void ResumeTransaction_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -206,7 +206,7 @@ namespace seltaRen
             if (prevForm != null)
             {
                 this.Hide();
-                prevForm.Show();
+                Globals.showPageAgain(prevForm);
             }
         }
 

@@ -269,7 +269,7 @@ namespace seltaRen
         private void bExit_Click(object sender, System.EventArgs e)
         {
             if (Globals.queryExit())
-                Application.Exit();
+                Globals.exitApplication();
         }
 
         private void SelectCatalog_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -283,7 +283,7 @@ namespace seltaRen
             if (prevForm != null)
             {
                 this.Hide();
-                prevForm.Show();
+                Globals.showPageAgain(prevForm);
             }
         }
 

@@ -223,7 +223,7 @@ namespace seltaRen
         private void bExit_Click(object sender, System.EventArgs e)
         {
             if(Globals.queryExit())
-                Application.Exit();
+                Globals.exitApplication();
         }
 
         private void SelectPartner_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -248,7 +248,7 @@ namespace seltaRen
                 // The form is hidden rather than closed so it can be shown again. A hidden form
                 // also skips the exit question in SelectPartner_Closing.
                 this.Hide();
-                prevForm.Show();
+                Globals.showPageAgain(prevForm);
             }
         }
 

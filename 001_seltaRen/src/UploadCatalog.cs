@@ -350,7 +350,7 @@ namespace seltaRen
             if (Globals.queryExit())
             {
                 stopUpload();
-                Application.Exit();
+                Globals.exitApplication();
             }
         }
 
@@ -430,7 +430,7 @@ namespace seltaRen
                             f.Hide();
                             f.Close();
                             (frm as ResumeTransaction).UpdateContents();
-                            frm.Show();
+                            Globals.showPageAgain(frm);
                         }
                         else
                         {
@@ -448,7 +448,7 @@ namespace seltaRen
                 if (prevForm != null)
                 {
                     this.Hide();
-                    prevForm.Show();
+                    Globals.showPageAgain(prevForm);
                 }
             }
         }
@@ -808,7 +808,7 @@ namespace seltaRen
         private void pbNewUpload_Click(object sender, System.EventArgs e)
         {
             this.Hide();
-            mainMenu.Show();
+            Globals.showPageAgain(mainMenu);
             mainMenu.RefreshJobs();
         }
 

@@ -580,7 +580,7 @@ namespace seltaRen
 			if(Globals.queryExit())
 			{
 				stopVerify();
-				Application.Exit();
+				Globals.exitApplication();
 			}
 		}
 
@@ -596,7 +596,7 @@ namespace seltaRen
 				if(prevForm!=null)
 				{
 					this.Hide();
-					prevForm.Show();
+					Globals.showPageAgain(prevForm);
 				}
 			}
 		}

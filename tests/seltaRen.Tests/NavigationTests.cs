@@ -1,0 +1,179 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+
+namespace seltaRen.Tests
+{
+    /// <summary>
+    /// The pages are nested ShowDialog calls; going back, logging out and the job view show an
+    /// earlier page again, which must then take input.
+    /// </summary>
+    public class NavigationTests
+    {
+        private static void AssertTakesInput(Form page)
+        {
+            Assert.True(page.Visible && page.Enabled, page.Name + " is shown but takes no input");
+        }
+
+        [Fact]
+        public void LogoutShowsALoginThatLogsInAgain()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.Start(server);
+                File.WriteAllText(Path.Combine(TestHome.Config, "catman", "seltaRen.ini"), "<INIT_FILE><WORKING_PATH>" + settings.m_workFolder + "</WORKING_PATH></INIT_FILE>");
+                Login login = new Login(null, settings);
+                Menu first = null;
+                Func<bool> logIn = () =>
+                {
+                    AssertTakesInput(login);
+                    Ui.Control<TextBox>(login, "tbUsername").Text = "seller1";
+                    Ui.Control<TextBox>(login, "tbPassword").Text = "seller-pass1";
+                    Ui.Click(login, "bForward");
+                    return true;
+                };
+                Ui.Drive(() => login.ShowDialog(), 60,
+                    logIn,
+                    () => (first = Ui.Form<Menu>()) != null && Jobs.Loaded(first),
+                    () => { Ui.Click(first, "bLogout"); return true; },
+                    () => login.Visible,
+                    logIn,
+                    () => Ui.Form<Menu>() != null && Ui.Form<Menu>() != first && Jobs.Loaded(Ui.Form<Menu>()));
+            }
+        }
+
+        [Fact]
+        public void BackOnSelectCatalogShowsThePartnerPageThatGoesForwardAgain()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                SelectPartner partner = new SelectPartner(null, settings, null);
+                SelectCatalog first = null;
+                Func<bool> forward = () =>
+                {
+                    AssertTakesInput(partner);
+                    Ui.Control<ListBox>(partner, "lbPartner").SelectedIndex = 0;
+                    Ui.Click(partner, "bForward");
+                    return true;
+                };
+                Ui.Drive(() => partner.ShowDialog(), 30,
+                    forward,
+                    () => (first = Ui.Form<SelectCatalog>()) != null,
+                    () => { Ui.Click(first, "bBack"); return true; },
+                    () => partner.Visible,
+                    forward,
+                    () => Ui.Form<SelectCatalog>() != null && Ui.Form<SelectCatalog>() != first);
+            }
+        }
+
+        [Fact]
+        public void TheJobViewAfterAnUploadShowsTheMenuWithTheNewJob()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                string catalog = CatalogJobTests.Catalog("catalog.xml");
+                Menu menu = new Menu(null, settings);
+                Ui.Drive(() => menu.ShowDialog(), 90,
+                    () => Jobs.Loaded(menu) && menu.Visible,
+                    () => { Ui.Click(menu, "pbCreateJob"); return true; },
+                    () =>
+                    {
+                        SelectPartner partner = Ui.Form<SelectPartner>();
+                        if (partner == null) return false;
+                        Ui.Control<ListBox>(partner, "lbPartner").SelectedIndex = 0;
+                        Ui.Click(partner, "bForward");
+                        return true;
+                    },
+                    () =>
+                    {
+                        SelectCatalog page = Ui.Form<SelectCatalog>();
+                        if (page == null) return false;
+                        Ui.Control<TextBox>(page, "tbPath").Text = catalog;
+                        Ui.Click(page, "bForward");
+                        return true;
+                    },
+                    () =>
+                    {
+                        VerifyCatalog verify = Ui.Form<VerifyCatalog>();
+                        if (verify == null || !Ui.Control<Button>(verify, "bForward").Enabled) return false;
+                        Ui.Click(verify, "bForward");
+                        return true;
+                    },
+                    () =>
+                    {
+                        UploadCatalog upload = Ui.Form<UploadCatalog>();
+                        if (upload == null || !Ui.Control<Button>(upload, "pbNewUpload").Visible) return false;
+                        Ui.Click(upload, "pbNewUpload");
+                        return true;
+                    },
+                    () => menu.Visible && Jobs.Loaded(menu) && menu.m_jobs.Count == 1,
+                    () => { AssertTakesInput(menu); return true; });
+            }
+        }
+
+        [Fact]
+        public void ExitInTheJobListEndsTheProgram()
+        {
+            using (TestServer server = new TestServer())
+            {
+                string home = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(home, "config", "catman"));
+                File.WriteAllText(Path.Combine(home, "config", "catman", "epu.ini"), "[Upload]\nURL=" + server.Url + "\n[Language]\nLanguage=de\n");
+                File.WriteAllText(Path.Combine(home, "config", "catman", "seltaRen.ini"), "<INIT_FILE><WORKING_PATH>" + Path.Combine(home, "work") + "</WORKING_PATH></INIT_FILE>");
+                ProcessStartInfo start = new ProcessStartInfo("mono", "seltaRen.exe username=seller1 password=seller-pass1");
+                start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+                start.UseShellExecute = false;
+                start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, "config");
+                start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(home, "data");
+                using (Process program = Process.Start(start))
+                {
+                    try
+                    {
+                        DateTime end = DateTime.Now.AddSeconds(60);
+                        while (!Shows("Job View") && DateTime.Now < end)
+                            System.Threading.Thread.Sleep(500);
+                        // Beenden until the exit question shows: while the jobs load, the list takes no clicks
+                        while (!Shows("^Yes$") && DateTime.Now < end)
+                        {
+                            Click("^&Beenden$");
+                            System.Threading.Thread.Sleep(1000);
+                        }
+                        Click("^Yes$");
+                        Assert.True(program.WaitForExit(20000), "the program did not end");
+                        Assert.Equal(0, program.ExitCode);
+                    }
+                    finally
+                    {
+                        if (!program.HasExited)
+                            program.Kill();
+                    }
+                }
+            }
+        }
+
+        /// <summary>Whether a window whose name matches shows on the X display.</summary>
+        private static bool Shows(string name)
+        {
+            return Xdotool("search --onlyvisible --name \"" + name + "\"");
+        }
+
+        private static void Click(string name)
+        {
+            Xdotool("search --onlyvisible --name \"" + name + "\" mousemove --window %1 5 5 click 1");
+        }
+
+        private static bool Xdotool(string arguments)
+        {
+            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                xdotool.StandardOutput.ReadToEnd();
+                xdotool.WaitForExit();
+                return xdotool.ExitCode == 0;
+            }
+        }
+    }
+}
