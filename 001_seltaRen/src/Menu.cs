@@ -560,6 +560,7 @@ namespace seltaRen
         private void liJobView_SelectedIndexChanged(object sender, System.EventArgs e)
         {
             this.bHistory.Enabled = (this.liJobView.SelectedIndices.Count != -1);
+            this.pbEditJob.Enabled = this.bHistory.Enabled;
         }
 
         private void liJobView_DoubleClick(object sender, System.EventArgs e)

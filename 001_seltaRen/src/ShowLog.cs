@@ -275,7 +275,7 @@ namespace seltaRen
                 if (function.Contains("Suche"))
                 {
                     string pattern = "%" + tbLimit.Text + "%";
-                    if (where != "") { where += " AND ("; }
+                    where += (where != "") ? " AND (" : " (";
                     where += " a_mode LIKE ?";
                     where += " OR a_buyer_aid LIKE ?";
                     where += " OR a_supplier_aid LIKE ?";
@@ -295,13 +295,13 @@ namespace seltaRen
                     // "12.50" becomes 12.5 against a_old_price.
                     if (tbLimit.Text.Contains("%"))
                     {
-                        if (where != "") { where += " AND ("; }
+                        where += (where != "") ? " AND (" : " (";
                         where += " a_changed_price_percent <= ?)";
                         m_queryParameters.Add(toQueryValue(tbLimit.Text.Replace("%", "")));
                     }
                     else
                     {
-                        if (where != "") { where += " AND ("; }
+                        where += (where != "") ? " AND (" : " (";
                         where += " a_old_price <= ?)";
                         m_queryParameters.Add(toQueryValue(tbLimit.Text));
                     }
@@ -310,13 +310,13 @@ namespace seltaRen
                 {
                     if (tbLimit.Text.Contains("%"))
                     {
-                        if (where != "") { where += " AND ("; }
+                        where += (where != "") ? " AND (" : " (";
                         where += " a_changed_price_percent >= ?)";
                         m_queryParameters.Add(toQueryValue(tbLimit.Text.Replace("%", "")));
                     }
                     else
                     {
-                        if (where != "") { where += " AND ("; }
+                        where += (where != "") ? " AND (" : " (";
                         where += " a_old_price >= ?)";
                         m_queryParameters.Add(toQueryValue(tbLimit.Text));
                     }

@@ -92,6 +92,7 @@ namespace seltaRen.Tests
                     new[] { "A-100", "A-200", "A-400" },   // all modes
                     new[] { "A-100" },                     // update only
                     new[] { "A-400" },                     // search by number
+                    new[] { "A-400" },                     // search by number, no mode ticked
                     new[] { "A-400" },                     // search by part of the text
                     new[] { "A-100" },                     // old price >= 0.1
                     new[] { "A-200", "A-400" },            // old price <= 0.06
@@ -102,6 +103,7 @@ namespace seltaRen.Tests
                     null,
                     new object[] { false, true, false, 0, "" },
                     new object[] { true, true, true, 0, "A-4" },
+                    new object[] { false, false, false, 0, "A-4" },
                     new object[] { true, true, true, 0, "uebel" },
                     new object[] { true, true, true, 1, "0.1" },
                     new object[] { true, true, true, 2, "0.06" },

@@ -44,8 +44,12 @@ namespace seltaRen.Tests
                     {
                         if (!loaded()) return false;
                         finished = Rows(menu);
+                        Ui.Control<ListView>(menu, "liJobView").Items[0].Selected = true;
+                        Assert.True(Ui.Control<Button>(menu, "pbEditJob").Enabled, "a selected job can't be edited");
+                        Ui.Click(menu, "pbEditJob");
                         return true;
-                    });
+                    },
+                    () => Ui.Form<EditJob>() != null && Session.Field<Job>(Ui.Form<EditJob>(), "job").m_id == aborted);
 
                 // columns: date, partner, mode, status, job id
                 string[] row = Assert.Single(open);
