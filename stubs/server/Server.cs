@@ -510,6 +510,14 @@ namespace CatalogServer
             using (ZipArchive zip = ZipFile.Open(Path.Combine(jobs, job.Id + ".archive.zip"), ZipArchiveMode.Create))
                 zip.CreateEntryFromFile(catalog, Path.GetFileName(t.FileName));
 
+            // the new job replaces the unfinished one of the same partner (article change profile)
+            Profile profile = State.Profiles.First(p => p.Id == t.PartnerId);
+            foreach (JobRecord older in State.Data.Jobs.Where(j => !Terminal.Contains(j.Status)
+                && State.Profiles.Any(p => p.Id == j.ProfileId && p.ArticleChangeProfile == profile.ArticleChangeProfile && p.ServerId == profile.ServerId)))
+            {
+                older.Status = "superseded";
+                older.History.Add(new HistoryEntry { DateTime = job.Date, Status = older.Status, User = user.Name });
+            }
             job.History.Add(new HistoryEntry { DateTime = job.Date, Status = "catalogUploaded", User = user.Name });
             job.History.Add(new HistoryEntry { DateTime = job.Date, Status = job.Status, User = user.Name });
             State.Data.Jobs.Add(job);

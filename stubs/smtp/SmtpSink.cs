@@ -37,7 +37,12 @@ namespace SmtpSink
                     TcpClient client;
                     try { client = m_listener.AcceptTcpClient(); }
                     catch (Exception) { return; }
-                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
+                    new Thread(() =>
+                    {
+                        // a broken connection (e.g. reset by a client that ended) ends only itself
+                        try { Serve(client); }
+                        catch (IOException) { }
+                    }) { IsBackground = true }.Start();
                 }
             }) { IsBackground = true }.Start();
         }

@@ -23,10 +23,10 @@ namespace seltaRen.Tests
         /// SelectCatalog's Forward, VerifyCatalog's Forward, and the upload they lead to, until
         /// there is a new job or until done.
         /// </summary>
-        internal static void Upload(Settings settings, TestServer server, string path, bool update = true, Func<bool> done = null)
+        internal static void Upload(Settings settings, TestServer server, string path, bool update = true, Func<bool> done = null, Menu menu = null)
         {
             int jobs = server.Server.State.Data.Jobs.Count;
-            SelectCatalog page = new SelectCatalog(null, settings, null);
+            SelectCatalog page = new SelectCatalog(null, settings, menu);
             Ui.Drive(() => page.ShowDialog(), 60,
                 () =>
                 {
@@ -61,6 +61,27 @@ namespace seltaRen.Tests
                 Assert.Equal(3, job.New);
                 Assert.Equal(0, job.Update + job.Delete);
                 Assert.Empty(server.Server.State.Data.Transactions);
+            }
+        }
+
+        [Fact]
+        public void ANewJobSupersedesThePartnersUnfinishedJobWhenTheUserAgrees()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
+                Upload(settings, server, Catalog("catalog.xml"));
+                string older = server.Server.State.Data.Jobs.Single().Id;
+
+                // with the job list, SelectCatalog asks before it replaces the unfinished job
+                Menu menu = Jobs.Load(settings);
+                string asked = Ui.Answering(() => Upload(settings, server, Catalog("catalog2.xml"), true, null, menu), "Yes").Single();
+                Assert.Contains(Globals.RessourceHandler.GetMessage("unfinishedJob"), asked);
+
+                Assert.Equal("superseded", Jobs.Find(settings, older).m_origStatus);
+                Assert.Equal("superseded", server.Server.State.Data.Jobs.Single(j => j.Id == older).History.Last().Status);
+                Assert.Equal("waiting-for-seller-commit", server.Server.State.Data.Jobs.Last().Status);
             }
         }
     }

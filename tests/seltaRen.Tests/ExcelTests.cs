@@ -19,7 +19,7 @@ namespace seltaRen.Tests
             "ARTICLE.SUPPLIER_AID", "ARTICLE.ARTICLE_DETAILS.DESCRIPTION_SHORT", "ARTICLE.ARTICLE_ORDER_DETAILS.ORDER_UNIT",
             "ARTICLE.ARTICLE_PRICE_DETAILS.ARTICLE_PRICE:price_type", "ARTICLE.ARTICLE_PRICE_DETAILS.ARTICLE_PRICE.PRICE_AMOUNT",
             "ARTICLE.ARTICLE_PRICE_DETAILS.ARTICLE_PRICE.PRICE_CURRENCY", "ARTICLE.ARTICLE_FEATURES.REFERENCE_FEATURE_SYSTEM_NAME",
-            "ARTICLE.ARTICLE_FEATURES.REFERENCE_FEATURE_GROUP_ID"
+            "ARTICLE.ARTICLE_FEATURES.ECLASS"
         };
 
         private static object[] Article(string aid, string text, string unit, double price)
@@ -72,8 +72,12 @@ namespace seltaRen.Tests
                 settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
                 CatalogJobTests.Upload(settings, server, Workbook("catalog.xlsx", Sheet("Artikel", Catalog(
                     Article("X-1", "Schraube", "C62", 0.12), Article("X-2", "Mutter", "STK", 0.05), Article("X-3", "Kabel", "MTR", 1.8)))));
-                Assert.Equal(3, server.Server.State.Data.Jobs.Last().New);
-                Assert.Equal("catalog.xml", Path.GetFileName(server.Server.State.Data.Jobs.Last().FileName));
+                JobRecord job = server.Server.State.Data.Jobs.Last();
+                Assert.Equal(3, job.New);
+                Assert.Equal("catalog.xml", Path.GetFileName(job.FileName));
+                // every converted article carries its class
+                System.Xml.Linq.XDocument converted = System.Xml.Linq.XDocument.Load(Path.Combine(server.Server.State.Dir("jobs"), job.Id + ".catalog.xml"));
+                Assert.Equal(new[] { "27140000", "27140000", "27140000" }, converted.Descendants("ARTICLE").Select(a => (string)a.Descendants("REFERENCE_FEATURE_GROUP_ID").SingleOrDefault()));
 
                 settings.m_selectedPartner = Session.Partner(settings, "Second Buyer KG");
                 CatalogJobTests.Upload(settings, server, Workbook("catalog.xls", Sheet("Artikel", Catalog(

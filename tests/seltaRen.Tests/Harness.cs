@@ -135,8 +135,11 @@ namespace seltaRen.Tests
                 .Where(f => f.FieldType == typeof(string)).Select(f => (string)f.GetValue(box)));
         }
 
-        /// <summary>Runs action while closing every message box it shows; returns their texts.</summary>
-        public static List<string> Answering(Action action)
+        /// <summary>
+        /// Runs action while closing every message box it shows, or clicking its button answer;
+        /// returns their texts.
+        /// </summary>
+        public static List<string> Answering(Action action, string answer = null)
         {
             List<string> texts = new List<string>();
             Timer timer = new Timer { Interval = 100 };
@@ -145,7 +148,10 @@ namespace seltaRen.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.GetType().Name == "MessageBoxForm").ToList())
                 {
                     texts.Add(MessageText(box));
-                    box.Close();
+                    if (answer == null)
+                        box.Close();
+                    else
+                        box.Controls.OfType<Button>().First(b => b.Text == answer).PerformClick();
                 }
             };
             timer.Start();
