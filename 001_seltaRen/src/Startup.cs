@@ -20,6 +20,8 @@ namespace seltaRen
 
             //init starting properties
             Settings settings = new Settings(args);
+            // The chosen language, before the login form reads its own resources in its constructor.
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(settings.m_language, true);
             // ShowDialog blocks, so the program runs for as long as the login form is open.
             Form frmLogin = new Login(null, settings);
             frmLogin.ShowDialog();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -222,6 +223,64 @@ namespace seltaRen.Tests
             if (failure != null)
                 throw failure;
             Assert.True(next >= steps.Length, "step " + (next + 1) + " of " + steps.Length + " did not happen in time");
+        }
+    }
+
+    /// <summary>
+    /// The program (seltaRen.exe) in a process of its own, as start.sh runs it, with its config and
+    /// data folders in a new home: epu.ini names the server and the language, seltaRen.ini the
+    /// work folder. Its windows are found and clicked on the X display with xdotool.
+    /// </summary>
+    internal static class ProgramProcess
+    {
+        public static Process Start(TestServer server, string language, string arguments)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(home, "config", "catman"));
+            File.WriteAllText(Path.Combine(home, "config", "catman", "epu.ini"), "[Upload]\nURL=" + server.Url + "\n[Language]\nLanguage=" + language + "\n");
+            File.WriteAllText(Path.Combine(home, "config", "catman", "seltaRen.ini"),
+                "<?xml version=\"1.0\" encoding=\"utf-8\"?><INIT_FILE><WORKING_PATH>" + Path.Combine(home, "work") + "</WORKING_PATH><IMAGE_TYPE>(jpg|png)$</IMAGE_TYPE></INIT_FILE>");
+            ProcessStartInfo start = new ProcessStartInfo("mono", "seltaRen.exe " + arguments);
+            start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            start.UseShellExecute = false;
+            start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, "config");
+            start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(home, "data");
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.RedirectStandardOutput = true;
+            Process program = Process.Start(start);
+            program.OutputDataReceived += (s, e) => { };
+            program.BeginOutputReadLine();
+            return program;
+        }
+
+        /// <summary>Whether a window whose name matches shows on the X display.</summary>
+        public static bool Shows(string name)
+        {
+            return Xdotool("search --onlyvisible --name \"" + name + "\"");
+        }
+
+        /// <summary>Waits up to a minute until a window whose name matches shows.</summary>
+        public static bool WaitFor(string name)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(60); DateTime.Now < end; System.Threading.Thread.Sleep(500))
+                if (Shows(name))
+                    return true;
+            return false;
+        }
+
+        public static void Click(string name)
+        {
+            Xdotool("search --onlyvisible --name \"" + name + "\" mousemove --window %1 5 5 click 1");
+        }
+
+        private static bool Xdotool(string arguments)
+        {
+            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                xdotool.StandardOutput.ReadToEnd();
+                xdotool.WaitForExit();
+                return xdotool.ExitCode == 0;
+            }
         }
     }
 }

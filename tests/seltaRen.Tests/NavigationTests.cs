@@ -119,60 +119,23 @@ namespace seltaRen.Tests
         public void ExitInTheJobListEndsTheProgram()
         {
             using (TestServer server = new TestServer())
+            using (Process program = ProgramProcess.Start(server, "de", "username=seller1 password=seller-pass1"))
             {
-                string home = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"));
-                Directory.CreateDirectory(Path.Combine(home, "config", "catman"));
-                File.WriteAllText(Path.Combine(home, "config", "catman", "epu.ini"), "[Upload]\nURL=" + server.Url + "\n[Language]\nLanguage=de\n");
-                File.WriteAllText(Path.Combine(home, "config", "catman", "seltaRen.ini"), "<INIT_FILE><WORKING_PATH>" + Path.Combine(home, "work") + "</WORKING_PATH></INIT_FILE>");
-                ProcessStartInfo start = new ProcessStartInfo("mono", "seltaRen.exe username=seller1 password=seller-pass1");
-                start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                start.UseShellExecute = false;
-                start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, "config");
-                start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(home, "data");
-                using (Process program = Process.Start(start))
+                try
                 {
-                    try
-                    {
-                        DateTime end = DateTime.Now.AddSeconds(60);
-                        while (!Shows("Job View") && DateTime.Now < end)
-                            System.Threading.Thread.Sleep(500);
-                        // Beenden until the exit question shows: while the jobs load, the list takes no clicks
-                        while (!Shows("^Yes$") && DateTime.Now < end)
-                        {
-                            Click("^&Beenden$");
-                            System.Threading.Thread.Sleep(1000);
-                        }
-                        Click("^Yes$");
-                        Assert.True(program.WaitForExit(20000), "the program did not end");
-                        Assert.Equal(0, program.ExitCode);
-                    }
-                    finally
-                    {
-                        if (!program.HasExited)
-                            program.Kill();
-                    }
+                    Assert.True(ProgramProcess.WaitFor("Job View"), "the job list did not show");
+                    // Beenden until the exit question shows: while the jobs load, the list takes no clicks
+                    for (DateTime end = DateTime.Now.AddSeconds(60); !ProgramProcess.Shows("^Yes$") && DateTime.Now < end; System.Threading.Thread.Sleep(1000))
+                        ProgramProcess.Click("^&Beenden$");
+                    ProgramProcess.Click("^Yes$");
+                    Assert.True(program.WaitForExit(20000), "the program did not end");
+                    Assert.Equal(0, program.ExitCode);
                 }
-            }
-        }
-
-        /// <summary>Whether a window whose name matches shows on the X display.</summary>
-        private static bool Shows(string name)
-        {
-            return Xdotool("search --onlyvisible --name \"" + name + "\"");
-        }
-
-        private static void Click(string name)
-        {
-            Xdotool("search --onlyvisible --name \"" + name + "\" mousemove --window %1 5 5 click 1");
-        }
-
-        private static bool Xdotool(string arguments)
-        {
-            using (Process xdotool = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true }))
-            {
-                xdotool.StandardOutput.ReadToEnd();
-                xdotool.WaitForExit();
-                return xdotool.ExitCode == 0;
+                finally
+                {
+                    if (!program.HasExited)
+                        program.Kill();
+                }
             }
         }
     }

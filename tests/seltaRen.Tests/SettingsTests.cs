@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -32,6 +34,35 @@ namespace seltaRen.Tests
 
             // a later start reads the language without asking
             Assert.Equal("en", new Settings(new string[0]).m_language);
+        }
+
+        [Fact]
+        public void WithEnglishChosenTheFormsAndMessagesAreEnglish()
+        {
+            using (TestServer server = new TestServer())
+            using (Process program = ProgramProcess.Start(server, "en", ""))
+            {
+                try
+                {
+                    // the login form's own resources and the dialog texts it sets when loaded
+                    Assert.True(ProgramProcess.WaitFor("^&Reset password$") && ProgramProcess.Shows("^User identification$"), "the login window is not in English");
+                }
+                finally
+                {
+                    program.Kill();
+                }
+            }
+            CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            System.Threading.Thread.CurrentThread.CurrentUICulture = new CultureInfo("en", true);
+            try
+            {
+                Globals.LoadRessources(typeof(Login), "seltaRen.Resources");
+                Assert.Equal("Login failed.  The login name or password may not have been given correctly.", Globals.RessourceHandler.GetError("invalidLogin"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentUICulture = culture;
+            }
         }
     }
 }

@@ -20,23 +20,9 @@ namespace seltaRen.Tests
             {
                 using (TestServer server = new TestServer())
                 {
-                    string home = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"));
-                    Directory.CreateDirectory(Path.Combine(home, "config", "catman"));
-                    File.WriteAllText(Path.Combine(home, "config", "catman", "epu.ini"), "[Upload]\nURL=" + server.Url + "\n[Language]\nLanguage=de\n");
-                    File.WriteAllText(Path.Combine(home, "config", "catman", "seltaRen.ini"),
-                        "<?xml version=\"1.0\" encoding=\"utf-8\"?><INIT_FILE><WORKING_PATH>" + Path.Combine(home, "work") + "</WORKING_PATH><IMAGE_TYPE>(jpg|png)$</IMAGE_TYPE></INIT_FILE>");
                     string catalog = CatalogJobTests.Catalog("catalog.xml");
-
-                    ProcessStartInfo start = new ProcessStartInfo("mono",
-                        "seltaRen.exe username=seller1 password=seller-pass1 \"profile=Buyer AG\" catalogpath=" + catalog + " logemail=ops@example.com renamedone");
-                    start.WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory;
-                    start.UseShellExecute = false;
-                    start.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(home, "config");
-                    start.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(home, "data");
-                    start.EnvironmentVariables["MONO_IOMAP"] = "all";
-                    start.RedirectStandardOutput = true;
-                    Process program = Process.Start(start);
-                    program.StandardOutput.ReadToEnd();
+                    Process program = ProgramProcess.Start(server, "de",
+                        "username=seller1 password=seller-pass1 \"profile=Buyer AG\" catalogpath=" + catalog + " logemail=ops@example.com renamedone");
                     Assert.True(program.WaitForExit(120000), "the unattended run did not end");
 
                     Assert.Equal(3, server.Server.State.Data.Jobs.Single().New);
