@@ -26,6 +26,7 @@ namespace seltaRen.Tests
                 File.WriteAllText(Path.Combine(TestHome.Config, "catman", "seltaRen.ini"), "<INIT_FILE><WORKING_PATH>" + settings.m_workFolder + "</WORKING_PATH></INIT_FILE>");
                 Login login = new Login(null, settings);
                 Menu first = null;
+                DateTime shown = DateTime.MaxValue;
                 Func<bool> logIn = () =>
                 {
                     AssertTakesInput(login);
@@ -36,7 +37,9 @@ namespace seltaRen.Tests
                 };
                 Ui.Drive(() => login.ShowDialog(), 60,
                     logIn,
-                    () => (first = Ui.Form<Menu>()) != null && Jobs.Loaded(first),
+                    // as Jobs.Load: a second after the job list shows, when it has loaded
+                    () => { first = Ui.Form<Menu>(); shown = DateTime.Now; return first != null; },
+                    () => DateTime.Now > shown.AddSeconds(1) && Jobs.Loaded(first),
                     () => { Ui.Click(first, "bLogout"); return true; },
                     () => login.Visible,
                     logIn,
@@ -77,8 +80,10 @@ namespace seltaRen.Tests
                 Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
                 string catalog = CatalogJobTests.Catalog("catalog.xml");
                 Menu menu = new Menu(null, settings);
+                DateTime shown = DateTime.MaxValue;
                 Ui.Drive(() => menu.ShowDialog(), 90,
-                    () => Jobs.Loaded(menu) && menu.Visible,
+                    () => { shown = DateTime.Now; return true; },
+                    () => DateTime.Now > shown.AddSeconds(1) && Jobs.Loaded(menu),
                     () => { Ui.Click(menu, "pbCreateJob"); return true; },
                     () =>
                     {
