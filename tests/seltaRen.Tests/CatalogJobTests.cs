@@ -35,14 +35,17 @@ namespace seltaRen.Tests
                     Ui.Click(page, "bForward");
                     return true;
                 },
-                () =>
-                {
-                    VerifyCatalog verify = Ui.Form<VerifyCatalog>();
-                    if (verify == null || !Ui.Control<Button>(verify, "bForward").Enabled) return false;
-                    Ui.Click(verify, "bForward");
-                    return true;
-                },
+                ForwardVerified,
                 done ?? (() => server.Server.State.Data.Jobs.Count > jobs));
+        }
+
+        /// <summary>The step on from a verified catalog: VerifyCatalog's Forward once it is enabled.</summary>
+        internal static bool ForwardVerified()
+        {
+            VerifyCatalog verify = Ui.Form<VerifyCatalog>();
+            if (verify == null || !Ui.Control<Button>(verify, "bForward").Enabled) return false;
+            Ui.Click(verify, "bForward");
+            return true;
         }
 
         [Fact]

@@ -101,13 +101,7 @@ namespace seltaRen.Tests
                         Ui.Click(page, "bForward");
                         return true;
                     },
-                    () =>
-                    {
-                        VerifyCatalog verify = Ui.Form<VerifyCatalog>();
-                        if (verify == null || !Ui.Control<Button>(verify, "bForward").Enabled) return false;
-                        Ui.Click(verify, "bForward");
-                        return true;
-                    },
+                    CatalogJobTests.ForwardVerified,
                     () =>
                     {
                         UploadCatalog upload = Ui.Form<UploadCatalog>();
