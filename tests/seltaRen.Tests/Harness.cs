@@ -296,8 +296,17 @@ namespace seltaRen.Tests
             DateTime shown = DateTime.MaxValue;
             Ui.Drive(() => menu.ShowDialog(), 60,
                 () => { shown = DateTime.Now; return true; },
-                () => DateTime.Now > shown.AddSeconds(1) && Loaded(menu));
+                () => Loaded(menu, shown));
             return menu;
+        }
+
+        /// <summary>
+        /// Loaded, a second or more after the job list showed: the loads its filters start come
+        /// after the first one.
+        /// </summary>
+        public static bool Loaded(Menu menu, DateTime shown)
+        {
+            return DateTime.Now > shown.AddSeconds(1) && Loaded(menu);
         }
 
         /// <summary>The menu has loaded its jobs and no progress window is showing.</summary>

@@ -28,16 +28,16 @@ namespace seltaRen.Tests
 
                 Menu menu = new Menu(null, settings);
                 string[][] open = null, finished = null;
-                DateTime next = DateTime.MaxValue;
-                Func<bool> loaded = () => DateTime.Now > next && Jobs.Loaded(menu);
+                DateTime shown = DateTime.MaxValue;
+                Func<bool> loaded = () => Jobs.Loaded(menu, shown);
                 Ui.Drive(() => menu.ShowDialog(), 60,
-                    () => { next = DateTime.Now.AddSeconds(1); return true; },
+                    () => { shown = DateTime.Now; return true; },
                     () =>
                     {
                         if (!loaded()) return false;
                         open = Rows(menu);
                         Ui.Control<ComboBox>(menu, "cbJobs").SelectedIndex = 1;
-                        next = DateTime.Now.AddSeconds(1);
+                        shown = DateTime.Now;
                         return true;
                     },
                     () =>

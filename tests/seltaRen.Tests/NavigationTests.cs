@@ -39,7 +39,7 @@ namespace seltaRen.Tests
                     logIn,
                     // as Jobs.Load: a second after the job list shows, when it has loaded
                     () => { first = Ui.Form<Menu>(); shown = DateTime.Now; return first != null; },
-                    () => DateTime.Now > shown.AddSeconds(1) && Jobs.Loaded(first),
+                    () => Jobs.Loaded(first, shown),
                     () => { Ui.Click(first, "bLogout"); return true; },
                     () => login.Visible,
                     logIn,
@@ -83,7 +83,7 @@ namespace seltaRen.Tests
                 DateTime shown = DateTime.MaxValue;
                 Ui.Drive(() => menu.ShowDialog(), 90,
                     () => { shown = DateTime.Now; return true; },
-                    () => DateTime.Now > shown.AddSeconds(1) && Jobs.Loaded(menu),
+                    () => Jobs.Loaded(menu, shown),
                     () => { Ui.Click(menu, "pbCreateJob"); return true; },
                     () =>
                     {
