@@ -507,9 +507,10 @@ namespace seltaRen
                         break;
 
                     case eArticleDefinitionIndex.featureVariant:
-                        // The cell holds pairs separated by "|", with the two parts of each pair
-                        // separated by ";". For example "a;b|c;d" gives the entries a→b and c→d.
-                        // Pairs without ";" are skipped. A repeated first part makes the Add
+                        // The cell holds pairs separated by "|", each a value and its supplier
+                        // number supplement separated by ";". For example "a;b|c;d" gives the
+                        // entries b→a and d→c, keyed by supplement as FeatureVariant keeps them.
+                        // Pairs without ";" are skipped. A repeated supplement makes the Add
                         // throw.
                         if(sw!= null && sw.ToLower() != "") //format should be "VARIANTS#[feature name]#[view order]" -> [column 1: value] -> [column 2: SAID supplement] *n | [col 1:val] -> [col 2: SAID supplement]
                         {
@@ -533,7 +534,7 @@ namespace seltaRen
                                         {
                                             m_featureVariants.Add(sOrgNamesSplit[1], new FeatureVariant(int.Parse(sOrgNamesSplit[2]), sOrgNamesSplit[1], new Dictionary<string, string>()));
                                         }
-                                        m_featureVariants[sOrgNamesSplit[1]].Variants.Add(sVarSplit[0], sVarSplit[1]);
+                                        m_featureVariants[sOrgNamesSplit[1]].Variants.Add(sVarSplit[1], sVarSplit[0]);
                                     }
                                 }
                             }
@@ -969,10 +970,10 @@ namespace seltaRen
                 if (nMimeTypes > 0)
                 {
                     m_mimeType = new string[nMimeTypes];
-                    // The description array takes the length of the MIME_TYPE column count.
-                    // MIME_DESCR columns must therefore not outnumber MIME_TYPE columns.
-                    m_mimeDescr = new string[nMimeTypes];
                 }
+
+                if (nMimeDescrs > 0)
+                    m_mimeDescr = new string[nMimeDescrs];
 
                 if (nCustomFieldChars > 0)
                     m_customFieldChar = new Dictionary<int, string>();
@@ -1239,9 +1240,9 @@ namespace seltaRen
                         tmp = "FNAME" + Convert.ToString(countFeatures);
 
                         m_xmlWriter.WriteElementString(tmp, tmp1);
-                        // The rank is read at countFeatures, which counts only the non-empty names
-                        // written so far. It is not the position of tmp1 in m_articleFeatures.
-                        m_xmlWriter.WriteElementString("FORDER", Convert.ToString(m_articleFeatureOrder[countFeatures]));
+                        // The non-empty names stand first in m_articleFeatures, so the name written
+                        // as FNAME<countFeatures> has its rank at countFeatures - 1.
+                        m_xmlWriter.WriteElementString("FORDER", Convert.ToString(m_articleFeatureOrder[countFeatures - 1]));
 
                         countFeatures++;
                     }
@@ -1339,14 +1340,14 @@ namespace seltaRen
                         m_xmlWriter.WriteStartElement("MIME");
 
                         // The type is read at the same index as the source, and "image/jpeg" is
-                        // used when that slot is empty.
-                        if (m_mimeType[iLoop] != null && m_mimeType[iLoop] != "")
+                        // used when there is no such type.
+                        if (m_mimeType != null && iLoop < m_mimeType.Length && m_mimeType[iLoop] != null && m_mimeType[iLoop] != "")
                             m_xmlWriter.WriteElementString("MIME_TYPE", m_mimeType[iLoop]);
                         else
                             m_xmlWriter.WriteElementString("MIME_TYPE", "image/jpeg");
                         m_xmlWriter.WriteElementString("MIME_SOURCE", m_mimeSource[iLoop]);
 
-                        if(m_mimeDescr[iLoop] != null && m_mimeDescr[iLoop] != "")
+                        if(m_mimeDescr != null && iLoop < m_mimeDescr.Length && m_mimeDescr[iLoop] != null && m_mimeDescr[iLoop] != "")
                         {
                             m_xmlWriter.WriteElementString("MIME_DESCR", m_mimeDescr[iLoop]);
                         }

@@ -118,6 +118,18 @@ namespace seltaRen
 			page.Show();
 		}
 		
+		/// <summary>
+		/// Runs a change of a form, or a message box, on the form's own thread; a worker thread
+		/// waits until it has run.
+		/// </summary>
+		public static void onFormThread(Control form, MethodInvoker change)
+		{
+			if (form.InvokeRequired)
+				form.Invoke(change);
+			else
+				change();
+		}
+
 		public static bool isExcelFile(string filename)
 		{
 			return (".xls".CompareTo(Path.GetExtension(filename).ToLower()) == 0 || ".xlsx".CompareTo(Path.GetExtension(filename).ToLower()) == 0);

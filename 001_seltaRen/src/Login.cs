@@ -392,7 +392,7 @@ namespace seltaRen {
       try {
         // get all infos from server
         if(Globals.RessourceHandler != null) {
-          lStatus.Text = Globals.RessourceHandler.GetMessage("queryAppServer");
+          Globals.onFormThread(this, delegate { lStatus.Text = Globals.RessourceHandler.GetMessage("queryAppServer"); });
         }
 
         //----------------------------------------------------------------
@@ -416,32 +416,36 @@ namespace seltaRen {
         bool loginFailed = !loginUser(DownloadURL);
 
         if (!loginFailed) {
-          lStatus.Text = Globals.RessourceHandler.GetMessage("getOpenTransactions");
+          Globals.onFormThread(this, delegate { lStatus.Text = Globals.RessourceHandler.GetMessage("getOpenTransactions"); });
           errMsg = Login.getOpenTransactions(m_settings);
           if (errMsg == null) {
             // get all local files
             Hashtable atts = checkFiles();
             // and check files for update
-            progressBar.Maximum = atts.Count;
+            Globals.onFormThread(this, delegate { progressBar.Maximum = atts.Count; });
             if (updateFiles(atts)) {
               //close this form and open Menu
-              progressBar.Value = progressBar.Maximum;
+              Globals.onFormThread(this, delegate { progressBar.Value = progressBar.Maximum; });
               MethodInvoker miDel = new MethodInvoker(createPageMenu);
               Invoke(miDel);
               return;
             }
           } else {
-            lStatus.Text = Globals.RessourceHandler.GetError("loginError", errMsg);
+            Globals.onFormThread(this, delegate { lStatus.Text = Globals.RessourceHandler.GetError("loginError", errMsg); });
           }
         }
         // an error happened, check ui
-        tbUsername.Enabled = true;
-        tbPassword.Enabled = true;
-        bForward.Enabled = true;
-        bPrefs.Enabled = true;
+        Globals.onFormThread(this, delegate {
+          tbUsername.Enabled = true;
+          tbPassword.Enabled = true;
+          bForward.Enabled = true;
+          bPrefs.Enabled = true;
+        });
       } catch(Exception e) {
-        MessageBox.Show("Fehler: " + e.Message + "\n" + e.StackTrace);
-        Application.Exit();
+        Globals.onFormThread(this, delegate {
+          MessageBox.Show("Fehler: " + e.Message + "\n" + e.StackTrace);
+          Application.Exit();
+        });
       }
     }
 
@@ -459,14 +463,14 @@ namespace seltaRen {
           if(!isInsideFolder(path, localFile))
             throw new Exception(remoteFile + ": invalid file name");
 
-          lStatus.Text = Globals.RessourceHandler.GetMessage("downloadFile", remoteFile);
+          Globals.onFormThread(this, delegate { lStatus.Text = Globals.RessourceHandler.GetMessage("downloadFile", remoteFile); });
           string result = downloadFile(remoteFile, localFile);
           if(result != null)
             throw new Exception(remoteFile + ": " + result);
-          progressBar.Value++;
+          Globals.onFormThread(this, delegate { progressBar.Value++; });
         } catch(Exception e) {
           WriteLog("download error '" + remoteFile + "': " + e.Message);
-          lStatus.Text = Globals.RessourceHandler.GetError("downloadError", e.Message);
+          Globals.onFormThread(this, delegate { lStatus.Text = Globals.RessourceHandler.GetError("downloadError", e.Message); });
           return false;
         }
       }
@@ -572,13 +576,15 @@ namespace seltaRen {
         GZipStream gz = new GZipStream(ms, CompressionMode.Decompress);
 
         FileStream fs = new FileStream(localName, FileMode.Create, FileAccess.Write, FileShare.None);
-        byte[] d = new byte[8192];
-        int count;
-        while((count = gz.Read(d, 0, d.Length)) > 0)
-          fs.Write(d, 0, count);
-
-        gz.Close();
-        fs.Close();
+        try {
+          byte[] d = new byte[8192];
+          int count;
+          while((count = gz.Read(d, 0, d.Length)) > 0)
+            fs.Write(d, 0, count);
+        } finally {
+          gz.Close();
+          fs.Close();
+        }
 
         return null;
       } else return httpStatus.errMsg;
@@ -632,7 +638,7 @@ namespace seltaRen {
         if (!httpStatus.success)
         {
           errMsg = httpStatus.errMsg;
-          MessageBox.Show(Globals.RessourceHandler.GetError("httpError", errMsg), Globals.RessourceHandler.GetString("lError"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+          Globals.onFormThread(this, delegate { MessageBox.Show(Globals.RessourceHandler.GetError("httpError", errMsg), Globals.RessourceHandler.GetString("lError"), MessageBoxButtons.OK, MessageBoxIcon.Error); });
         }
         else
         {
@@ -705,7 +711,7 @@ namespace seltaRen {
       }
       catch (Exception ex)
       {
-        MessageBox.Show(string.Format("Message: {0}\nStacktrace: {1}", ex.Message, ex.StackTrace));
+        Globals.onFormThread(this, delegate { MessageBox.Show(string.Format("Message: {0}\nStacktrace: {1}", ex.Message, ex.StackTrace)); });
         return new typedCatmanData();
       }
     }
@@ -729,15 +735,15 @@ namespace seltaRen {
           errMsg = parseInfoResponse(Globals.ba2s(httpStatus.reply), m_settings.m_catalogPartner);
 
         if(errMsg != null) {
-          lStatus.Text = Globals.RessourceHandler.GetError("loginError", errMsg);
+          Globals.onFormThread(this, delegate { lStatus.Text = Globals.RessourceHandler.GetError("loginError", errMsg); });
           if(!httpStatus.translatedError)
-            MessageBox.Show(Globals.RessourceHandler.GetError("serverError", errMsg), Globals.RessourceHandler.GetString("MessageBox_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error);
+            Globals.onFormThread(this, delegate { MessageBox.Show(Globals.RessourceHandler.GetError("serverError", errMsg), Globals.RessourceHandler.GetString("MessageBox_Error"), MessageBoxButtons.OK, MessageBoxIcon.Error); });
           return false;
         }
 
         return true;
       } catch(Exception ex) {
-        MessageBox.Show(string.Format("Message: {0}\nStacktrace: {1}", ex.Message, ex.StackTrace));
+        Globals.onFormThread(this, delegate { MessageBox.Show(string.Format("Message: {0}\nStacktrace: {1}", ex.Message, ex.StackTrace)); });
         return false;
       }
     }
@@ -1248,9 +1254,10 @@ namespace seltaRen {
       }
     }
 
+    private static readonly object s_logLock = new object();
+
     private void WriteLog(string logline) {
-      object obj = new object();
-      lock(obj) {
+      lock(s_logLock) {
         int i = 0;
         bool bComplete = false;
 
@@ -1284,7 +1291,11 @@ namespace seltaRen {
       VersionNumber = CatmanData.VersionDate.Year.ToString() + CurrentVersionMonth + CurrentVersionDay + " / " + CatmanData.VersionNr.ToString();
       DownloadURL = CatmanData.VersionDate.Year.ToString() + CurrentVersionMonth + CurrentVersionDay + "_" + CatmanData.VersionNr.ToString() + CatmanData.FileExtension;
       DownloadURL = CatmanData.VersionUrl + DownloadURL;
-      DownloadURL = DownloadURL.Insert(DownloadURL.LastIndexOf('.'), "_DBG");
+      // getCatmanVersion has shown why the version query failed
+      if(CatmanData.VersionUrl == null)
+        return;
+      // "_DBG" goes before the file extension, or at the end of a name without one
+      DownloadURL = DownloadURL.Insert(DownloadURL.Length - (CatmanData.FileExtension ?? "").Length, "_DBG");
       Process p1 = Process.Start(DownloadURL);
     }
 

@@ -559,13 +559,13 @@ namespace seltaRen
 
         private void liJobView_SelectedIndexChanged(object sender, System.EventArgs e)
         {
-            this.bHistory.Enabled = (this.liJobView.SelectedIndices.Count != -1);
+            this.bHistory.Enabled = (this.liJobView.SelectedIndices.Count > 0);
             this.pbEditJob.Enabled = this.bHistory.Enabled;
         }
 
         private void liJobView_DoubleClick(object sender, System.EventArgs e)
         {
-            if (this.liJobView.SelectedIndices.Count != -1)
+            if (this.liJobView.SelectedIndices.Count > 0)
             {
                 editJob();
             }
@@ -897,16 +897,15 @@ namespace seltaRen
             {
                 this.cbSellerBuyer.SelectedIndexChanged -= new EventHandler(this.cbSellerBuyer_SelectedIndexChanged);
                 this.cbSellerBuyer.BeginUpdate();
-                // The old index is reused after the rebuild, so the new list must be at least as
-                // long as the old one, or setting the index throws. A combo that had no selection
-                // gets the first entry.
+                // The old index is reused after the rebuild. A combo that had no selection, or
+                // whose entry is beyond the new list, gets the first entry.
                 int selectedSellerBuyerIndex = this.cbSellerBuyer.SelectedIndex;
 
                 cbSellerBuyer.Items.Clear();
 
                 this.cbSellerBuyer.Items.AddRange(sellerBuyer);
 
-                if (selectedSellerBuyerIndex == -1)
+                if (selectedSellerBuyerIndex == -1 || selectedSellerBuyerIndex >= cbSellerBuyer.Items.Count)
                 {
                     cbSellerBuyer.SelectedIndex = 0;
                 }
@@ -1004,7 +1003,9 @@ namespace seltaRen
         private void showImageUpload()
         {
             UploadPictures uploadPictures = new UploadPictures(m_settings);
+            m_imageUpload = true;
             uploadPictures.ShowDialog();
+            m_imageUpload = false;
         }
 
         private void bLogout_Click(object sender, EventArgs e)

@@ -132,8 +132,10 @@ namespace seltaRen
 
             // Written whether or not the proxy is active, unlike the proxy fields above.
             settings.m_proxyActive = this.cbProxyActive.Checked;
-            // Expects one of the items added in Prefs_Load, such as "de" or "en".
-            settings.m_language = this.cbLanguage.SelectedItem.ToString();
+            // One of the items added in Prefs_Load, such as "de" or "en"; with none selected the
+            // language stays as it was.
+            if (this.cbLanguage.SelectedItem != null)
+                settings.m_language = this.cbLanguage.SelectedItem.ToString();
             // Always overwrites the upload address with Globals.uploadURLreal whenever the dialog
             // is saved.
             settings.m_uploadURL = Globals.uploadURLreal;

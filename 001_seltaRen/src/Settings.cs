@@ -167,9 +167,9 @@ namespace seltaRen
             //COMMAND LINE HANDLING
             foreach (string param in args)
             {
-                // Split never returns an empty array, so the length check below never fires; a
-                // value containing '=' keeps only the part before its second '='.
-                string[] nameValue = param.Split("=".ToCharArray());
+                // Split never returns an empty array, so the length check below never fires; the
+                // value is everything after the first '=', '=' signs included.
+                string[] nameValue = param.Split("=".ToCharArray(), 2);
                 if (nameValue.Length < 1)
                 {
                     Console.WriteLine("unrecognized param format : " + param);
@@ -188,9 +188,8 @@ namespace seltaRen
 
                 if (s_allowedCLParams.Contains(name))
                 {
-                    // Dictionary.Add throws on a repeated parameter name, which aborts the
-                    // constructor.
-                    s_commandlineParams.Add(name, value);
+                    // A repeated parameter name keeps its last value.
+                    s_commandlineParams[name] = value;
 
                     Console.WriteLine("recognized parameter: " + name + " == > " + (name == CommandKeys.Password.ToString().ToLower() ? "********" : value));
                 }
@@ -372,6 +371,11 @@ namespace seltaRen
                 catch (Exception exc)
                 {
                     MessageBox.Show("Error while sending user email log: " + exc.Message);
+                }
+                finally
+                {
+                    email.Dispose();
+                    smtp.Dispose();
                 }
             }
         }

@@ -110,10 +110,16 @@ namespace seltaRen
 
         /// <summary>
         /// Fills the text box from the error log file and hides every change-log control, which
-        /// does not apply to a plain-text log.
+        /// does not apply to a plain-text log. Off the UI thread it re-invokes itself on the
+        /// form's thread.
         /// </summary>
         private void loadErrorLog()
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new MethodInvoker(loadErrorLog));
+                return;
+            }
             setLbPleaseWaitVisible(true);
             if (!m_showChangeLogPath)
             {
@@ -136,6 +142,7 @@ namespace seltaRen
 
                     TextReader tr = new StreamReader(m_logPath);
                     String sLog = tr.ReadToEnd();
+                    tr.Close();
 
                     // An empty file shows a fixed message instead of a blank box.
                     if (sLog == null || sLog == "")
@@ -144,7 +151,6 @@ namespace seltaRen
                     }
 
                     tbErrorLog.Text = sLog;
-                    tr.Close();
                     endProgressBar(run);
                 }
                 else
@@ -177,15 +183,21 @@ namespace seltaRen
             {
                 loadErrorLog();
             }
-            pbSearch.Enabled = true;
+            this.Invoke(new MethodInvoker(delegate { pbSearch.Enabled = true; }));
         }
 
         /// <summary>
         /// Rebuilds the query from the current filter controls just before each load, so the grid
-        /// always matches what is shown.
+        /// always matches what is shown. Off the UI thread it re-invokes itself on the form's
+        /// thread, so that two searches build and run their queries one after the other.
         /// </summary>
         private void loadChangeLog()
         {
+            if (this.InvokeRequired)
+            {
+                this.Invoke(new MethodInvoker(loadChangeLog));
+                return;
+            }
             setLbPleaseWaitVisible(true);
             if (m_showChangeLogPath)
             {
@@ -339,6 +351,7 @@ namespace seltaRen
                     new fillDataGridDelegate(this.fillDataGrid), new object[] { query });
             else
             {
+                Thread run = null;
                 try
                 {
                     DataSet objDataSet = new DataSet();
@@ -360,7 +373,7 @@ namespace seltaRen
                         cmd.Connection.Open();
                         objAdapter1.SelectCommand = cmd;
 
-                        Thread run = new Thread(new ThreadStart(this.showProgressBar));
+                        run = new Thread(new ThreadStart(this.showProgressBar));
                         run.CurrentCulture = Thread.CurrentThread.CurrentCulture;
                         run.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
                         run.Start();
@@ -383,6 +396,8 @@ namespace seltaRen
                 }
                 catch (Exception ex)
                 {
+                    if (run != null)
+                        endProgressBar(run);
                     // Any failure is rethrown with the query text attached, so the failing query
                     // can be seen in the message.
                     throw new Exception(Globals.RessourceHandler.GetError("executeQueryFailed", m_query, ex.Message));

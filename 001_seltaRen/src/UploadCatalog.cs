@@ -471,7 +471,7 @@ namespace seltaRen
             if (m_settings.m_resumeTransaction == null)
             {
                 // Komprimieren
-                lAction.Text = Globals.RessourceHandler.GetMessage("compressUpload");
+                Globals.onFormThread(this, delegate { lAction.Text = Globals.RessourceHandler.GetMessage("compressUpload"); });
                 Random r = new Random();
                 string random = Globals.ba2hs(Globals.getHash(Globals.s2ba(Convert.ToString(DateTime.Now.ToBinary()) + r.Next().ToString())));
                 string inFilename = m_settings.m_pathCatalog;
@@ -479,26 +479,38 @@ namespace seltaRen
                 if ((res = compressFile(inFilename, filename, progressBar, pbCompressStart, pbCompressEnd)) != null)
                 {
                     Globals.DeleteFile(filename);
-                    tbMessages.AppendText(res + Environment.NewLine);
-                    bAbort.Visible = false;
+                    Globals.onFormThread(this, delegate
+                    {
+                        tbMessages.AppendText(res + Environment.NewLine);
+                        bAbort.Visible = false;
+                    });
                     return;
                 }
 
                 // Hash berechnen
-                progressBar.Value = pbHash;
-                lAction.Text = Globals.RessourceHandler.GetMessage("calcChecksum");
+                Globals.onFormThread(this, delegate
+                {
+                    progressBar.Value = pbHash;
+                    lAction.Text = Globals.RessourceHandler.GetMessage("calcChecksum");
+                });
                 string hash;
                 if ((hash = Globals.getFileHash(filename)) == null)
                 {
                     Globals.DeleteFile(filename);
-                    tbMessages.AppendText(Globals.RessourceHandler.GetError("fileHashError", new string[] { filename }) + Environment.NewLine) ;
-                    bAbort.Visible = false;
+                    Globals.onFormThread(this, delegate
+                    {
+                        tbMessages.AppendText(Globals.RessourceHandler.GetError("fileHashError", new string[] { filename }) + Environment.NewLine) ;
+                        bAbort.Visible = false;
+                    });
                     return;
                 }
 
                 // Server starten
-                progressBar.Value = pbUploadStart;
-                lAction.Text = Globals.RessourceHandler.GetMessage("startUpload");
+                Globals.onFormThread(this, delegate
+                {
+                    progressBar.Value = pbUploadStart;
+                    lAction.Text = Globals.RessourceHandler.GetMessage("startUpload");
+                });
 
                 FileInfo fi = new FileInfo(filename);
                 long parts = (fi.Length + Globals.partSize - 1) / Globals.partSize;
@@ -533,8 +545,11 @@ namespace seltaRen
                     if (!m_transOpen)
                         Globals.DeleteFile(filename);
 
-                    tbMessages.AppendText(Globals.RessourceHandler.GetError("uploadError", new string[] { res }) + Environment.NewLine);
-                    bAbort.Visible = false;
+                    Globals.onFormThread(this, delegate
+                    {
+                        tbMessages.AppendText(Globals.RessourceHandler.GetError("uploadError", new string[] { res }) + Environment.NewLine);
+                        bAbort.Visible = false;
+                    });
                     return;
                 }
                 string prevName = filename;
@@ -550,8 +565,11 @@ namespace seltaRen
             // Transfer starten
             if ((res = uploadFile(filename, lAction, progressBar, pbUploadStart, pbUploadEnd)) != null)
             {
-                tbMessages.AppendText(res + Environment.NewLine);
-                bAbort.Visible = false;
+                Globals.onFormThread(this, delegate
+                {
+                    tbMessages.AppendText(res + Environment.NewLine);
+                    bAbort.Visible = false;
+                });
 
                 Globals.WriteLogForEmail("catalog uploaded failed");
                 Globals.WriteLogForEmail(res);
@@ -561,11 +579,14 @@ namespace seltaRen
             {
                 m_transOpen = false;
                 Globals.DeleteFile(filename);
-                progressBar.Value = pbUploadEnd;
-                lAction.Text = Globals.RessourceHandler.GetMessage("uploadDone");
-                bAbort.Visible = false;
-                bBack.Enabled = false;
-                pbImageUpload.Enabled = true;
+                Globals.onFormThread(this, delegate
+                {
+                    progressBar.Value = pbUploadEnd;
+                    lAction.Text = Globals.RessourceHandler.GetMessage("uploadDone");
+                    bAbort.Visible = false;
+                    bBack.Enabled = false;
+                    pbImageUpload.Enabled = true;
+                });
                 this.setPbNewUploadVisible(true);
 
                 if (commandLineMode)
@@ -648,7 +669,7 @@ namespace seltaRen
                 int readBytePart;
 
                 if (pb != null)
-                    pb.Value = pbStart;
+                    Globals.onFormThread(this, delegate { pb.Value = pbStart; });
 
                 fin = new FileStream(inFilename, FileMode.Open, FileAccess.Read, FileShare.Read);
                 fout = new FileStream(outFilename, FileMode.Create, FileAccess.Write, FileShare.None);
@@ -669,7 +690,7 @@ namespace seltaRen
                     {
                         int newPartNum = (int)(pbStart + readByteCounter / part);
                         if (pb.Value != newPartNum)
-                            pb.Value = newPartNum;
+                            Globals.onFormThread(this, delegate { pb.Value = newPartNum; });
                     }
                 }
 
@@ -682,7 +703,7 @@ namespace seltaRen
                     throw new Exception(Globals.RessourceHandler.GetError("failedToReadFile", new string[] { inFilename }));
 
                 if (pb != null)
-                    pb.Value = pbEnd;
+                    Globals.onFormThread(this, delegate { pb.Value = pbEnd; });
             }
             catch (Exception exc)
             {
@@ -705,7 +726,7 @@ namespace seltaRen
                 if (pb != null)
                 {
                     this.Invoke(Globals.cpt, new object[] { pb, ProgressBarStyle.Blocks });
-                    pb.Value = pbStart;
+                    Globals.onFormThread(this, delegate { pb.Value = pbStart; });
                 }
 
                 int bufSize = (int)Globals.partSize;
@@ -745,9 +766,9 @@ namespace seltaRen
                     }
 
                     if (status != null)
-                        status.Text = String.Format(!last ?
+                        Globals.onFormThread(this, delegate { status.Text = String.Format(!last ?
                                                     Globals.RessourceHandler.GetMessage("uploadStatus") :
-                                                    Globals.RessourceHandler.GetMessage("uploadStatusLast"), i + 1, parts);
+                                                    Globals.RessourceHandler.GetMessage("uploadStatusLast"), i + 1, parts); });
 
                     if (m_settings.m_resumeTransaction == null || m_settings.m_resumeTransaction.missingParts.Contains(i + 1))
                     {
@@ -769,13 +790,13 @@ namespace seltaRen
                             throw new Exception(reply.errMsg);
                     }
                     else
-                        readByteCounter += buf.Length; // just increase counter
+                        readByteCounter += Math.Min(buf.Length, filesize - readByteCounter); // just increase counter, the last part may be short
 
                     if (pb != null)
                     {
                         int newPartNum = (int)(pbStart + readByteCounter / part);
                         if (pb.Value != newPartNum)
-                            pb.Value = newPartNum;
+                            Globals.onFormThread(this, delegate { pb.Value = newPartNum; });
                     }
                 }
 
@@ -786,7 +807,7 @@ namespace seltaRen
                     throw new Exception(Globals.RessourceHandler.GetError("failedToReadFile", new string[] { filename }));
 
                 if (pb != null)
-                    pb.Value = pbEnd;
+                    Globals.onFormThread(this, delegate { pb.Value = pbEnd; });
 
             }
             catch (Exception exc)

@@ -196,6 +196,7 @@ namespace seltaRen
                     if(m_settings.m_catalogPartner.Count == 1 || m_settings.m_selectedPartner != null)
                     {
                         pb.ShowDialog();
+                        pb.Dispose();
                         Close();
                     }
                 }

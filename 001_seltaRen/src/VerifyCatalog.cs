@@ -88,7 +88,9 @@ namespace seltaRen
 
 		private Dictionary<LogType, List<LogEntry>> log = new Dictionary<LogType, List<LogEntry>>();
 
-		private bool commandLineMode = false;
+		// Set before the verification thread starts, which reads it when it ends; the
+		// unattended upload is the command-line mode.
+		private bool commandLineMode = Settings.isUnattendedUpload();
 
 		/// <summary>
 		/// Erforderliche Designervariable.
@@ -150,9 +152,9 @@ namespace seltaRen
 			m_tVerify.CurrentUICulture=Thread.CurrentThread.CurrentUICulture;
 			// Verification starts as soon as the form is created, before it is shown.
 			Globals.CreateHandles(this);
-			m_tVerify.Start();
 			bAbort.Visible=true;
 			pbExportLog.Enabled = false;
+			m_tVerify.Start();
 
 		}
 
@@ -770,7 +772,7 @@ namespace seltaRen
 			// The ampersand is escaped first so that entities added by the later replacements are
 			// not escaped a second time.
 			return value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;")
-                .Replace("›", "&#8250;").Replace("‹", "&#8249;");
+                .Replace("\"", "&quot;").Replace("›", "&#8250;").Replace("‹", "&#8249;");
 		}
 
 		/// <summary>
@@ -993,6 +995,7 @@ namespace seltaRen
 		private string parseEclassDefs(SortedList defs, string pathEclassDefs)
 		{
 
+			StreamReader sr=null;
 			try 
 			{
 				string data;
@@ -1000,7 +1003,7 @@ namespace seltaRen
 				
 				// The file is read twice, first to count its lines so the sorted list can be sized
 				// once, then to load them.
-				StreamReader sr=new StreamReader(pathEclassDefs);
+				sr=new StreamReader(pathEclassDefs);
 				
 				while((data=sr.ReadLine())!=null)
 					cnt++;
@@ -1020,6 +1023,8 @@ namespace seltaRen
 			}
 			catch (Exception ex)
 			{
+				if (sr!=null)
+					sr.Close();
 				lvProtokoll.EndUpdate();
 				return ex.Message +" / "+ ex.StackTrace;
 			}
@@ -1830,7 +1835,7 @@ namespace seltaRen
 										{
 											productValue = "ECLASS-8.1";
 										}
-										if (testECVers=="eclass10")
+										if (testECVers=="eclass101")
 										{
 											productValue = "ECLASS-10.1";
 										}
@@ -2235,61 +2240,73 @@ namespace seltaRen
 			{
 				return Globals.RessourceHandler.GetError("excelNotInstalled");
 			}
-			BmeCatXml.WriteTraceLog(pathCatalog, "Open XLS ");
-            // The workbook is opened read-only, and the remaining arguments are passed
-            // positionally in Workbooks.Open order.
-            workBook=xlApp.Workbooks.Open(pathCatalog, 0, true, 5, "", "", true, Excel.XlPlatform.xlWindows, "\t", false,false, 0, true, System.Type.Missing, System.Type.Missing);
-
-			BmeCatXml.WriteTraceLog(pathCatalog, "Open Worksheets ");
-			//Worksheets Array
-			Excel.Sheets xlWorksheets = workBook.Worksheets;
-			Excel.Worksheet workSheet = null;
-
-			// Cluster price sheets are checked before the catalog sheet is located.
-			if (m_settings.m_selectedPartner.m_clusterPriceEnabled)
+			// The workbook is closed and the hidden Excel quit on every path, also when opening or
+			// checking the workbook throws.
+			try
 			{
-				xl9VerifyClusterPriceData(xlWorksheets);
-			}
+				BmeCatXml.WriteTraceLog(pathCatalog, "Open XLS ");
+				// The workbook is opened read-only, and the remaining arguments are passed
+				// positionally in Workbooks.Open order.
+				workBook=xlApp.Workbooks.Open(pathCatalog, 0, true, 5, "", "", true, Excel.XlPlatform.xlWindows, "\t", false,false, 0, true, System.Type.Missing, System.Type.Missing);
 
-			BmeCatXml.WriteTraceLog(pathCatalog, "find catalog worksheets");
+				BmeCatXml.WriteTraceLog(pathCatalog, "Open Worksheets ");
+				//Worksheets Array
+				Excel.Sheets xlWorksheets = workBook.Worksheets;
+				Excel.Worksheet workSheet = null;
 
-			// This call also sorts catDefs into the column order of the sheet, which
-			// xl9VerifyCatalogData depends on.
-			Excel.Worksheet worksheet = xl9FindCatalogWorksheetAndSortDefs(xlWorksheets, catDefs, out workSheet);
-			if (worksheet == null)
-			{
-				// If no worksheet matches the template, the workbook is closed without saving and
-				// Excel is quit before the error is returned.
-				if (workBook != null)
+				// Cluster price sheets are checked before the catalog sheet is located.
+				if (m_settings.m_selectedPartner.m_clusterPriceEnabled)
 				{
-					workBook.Close(false, pathCatalog, null);
+					xl9VerifyClusterPriceData(xlWorksheets);
+				}
+
+				BmeCatXml.WriteTraceLog(pathCatalog, "find catalog worksheets");
+
+				// This call also sorts catDefs into the column order of the sheet, which
+				// xl9VerifyCatalogData depends on.
+				Excel.Worksheet worksheet = xl9FindCatalogWorksheetAndSortDefs(xlWorksheets, catDefs, out workSheet);
+				if (worksheet == null)
+				{
+					// If no worksheet matches the template, the workbook is closed without saving and
+					// Excel is quit before the error is returned.
+					if (workBook != null)
+					{
+						workBook.Close(false, pathCatalog, null);
+						workBook=null;
+					}
+					if(xlApp != null)
+					{
+						xlApp.Quit();
+						xlApp=null;
+
+					}
+					return Globals.RessourceHandler.GetError("catalogDefinitionNotFound");
+				}
+				else
+				{
+					int cnt = xl9VerifyCatalogData(worksheet, catDefs, eclassDefs, unitMap);
+					// Any row errors turn into an error string, so verifyCatalog treats the run as
+					// failed even when some articles were correct.
+					if (cnt > 0)
+						errStr = string.Format(Globals.RessourceHandler.GetError("nErrorsFound"), cnt);
+
+					if(workBook != null)
+						workBook.Close(false, pathCatalog, null);
 					workBook=null;
-				}
-				if(xlApp != null)
-				{
-					xlApp.Quit();
+
+					if(xlApp != null)
+						xlApp.Quit();
 					xlApp=null;
-
 				}
-				return Globals.RessourceHandler.GetError("catalogDefinitionNotFound");
 			}
-			else
+			finally
 			{
-				int cnt = xl9VerifyCatalogData(worksheet, catDefs, eclassDefs, unitMap);
-				// Any row errors turn into an error string, so verifyCatalog treats the run as
-				// failed even when some articles were correct.
-				if (cnt > 0)
-					errStr = string.Format(Globals.RessourceHandler.GetError("nErrorsFound"), cnt);
-
 				if(workBook != null)
 					workBook.Close(false, pathCatalog, null);
-				workBook=null;
-
 				if(xlApp != null)
 					xlApp.Quit();
-				xlApp=null;
 			}
-		
+
 			return errStr;
 		}
 
@@ -2866,7 +2883,7 @@ namespace seltaRen
                 }
                 else deName = dataRow2;
 
-                CatalogDefinition cd = new CatalogDefinition(orgName, orgName, null, null, null, 0, -1);
+                CatalogDefinition cd = new CatalogDefinition(deName, orgName, null, null, null, 0, -1);
                 defs.Add(cd);
                 return cd;
 
@@ -3052,9 +3069,9 @@ namespace seltaRen
 			lbLogMax.Text = log[type].Count.ToString();
 			lvProtokoll.Items.Clear();
 			lvProtokoll.BeginUpdate();
-			// One page shows entries m_currentLogPos to m_currentLogPos+m_logStep inclusive, that
-			// is up to 501 rows with a step of 500.
-			for (int i = m_currentLogPos; i <= (m_currentLogPos + m_logStep); i++)
+			// One page shows entries m_currentLogPos to m_currentLogPos+m_logStep exclusive, that
+			// is up to 500 rows with a step of 500.
+			for (int i = m_currentLogPos; i < (m_currentLogPos + m_logStep); i++)
 			{
 				if (i >= log[type].Count)
 				{

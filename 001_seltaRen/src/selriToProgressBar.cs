@@ -190,6 +190,8 @@ namespace seltaRen
                     Thread export = new Thread(new ThreadStart(exportChangeLog));
                     export.CurrentCulture = Thread.CurrentThread.CurrentCulture;
                     export.CurrentUICulture = Thread.CurrentThread.CurrentUICulture;
+                    // the export shows its save dialog, which needs a single-threaded apartment
+                    export.SetApartmentState(ApartmentState.STA);
                     export.Start();
                     this.setLabelText(Globals.RessourceHandler.GetMessage("exportingChangeLog"));
                     break;
@@ -606,7 +608,8 @@ namespace seltaRen
                     }
                     catch (Exception)
                     {
-                        continue;
+                        // uploadPictures shows the error; the pictures left are not uploaded
+                        throw;
                     }
                 }
 
@@ -640,6 +643,7 @@ namespace seltaRen
                         FileStream fs = new FileStream(path, FileMode.CreateNew);
                         newImage.Save(fs, saveFmt);
                         img_uploadimage.Dispose();
+                        newImage.Dispose();
                         fs.Close();
                         System.IO.Compression.ZipFileExtensions.CreateEntryFromFile(zipArchive, path, img_name, CompressionLevel.Fastest);
                         // The size counts the original file length, not the resized data, so the
@@ -801,13 +805,14 @@ namespace seltaRen
                     }
                     catch (Exception)
                     {
-                        // A failed upload or roll only queues the extracted file for deletion.
-                        // Adding then goes on into the archive that was already disposed.
+                        // A failed upload or roll queues the extracted file for deletion and ends
+                        // the upload; uploadPictures shows the error, as for a failed last part.
                         files.Add(uploadPath);
+                        throw;
                     }
                 }
-                if (filename.EndsWith(".jpg") || filename.EndsWith(".eps") || filename.EndsWith(".png") || filename.EndsWith(".gif") ||
-                    filename.EndsWith(".jpeg") || filename.EndsWith(".bmp") || filename.EndsWith(".tif"))
+                if (filename.ToLower().EndsWith(".jpg") || filename.ToLower().EndsWith(".eps") || filename.ToLower().EndsWith(".png") || filename.ToLower().EndsWith(".gif") ||
+                    filename.ToLower().EndsWith(".jpeg") || filename.ToLower().EndsWith(".bmp") || filename.ToLower().EndsWith(".tif"))
                 {
                     try
                     {
@@ -886,6 +891,7 @@ namespace seltaRen
             setLabelText(Globals.RessourceHandler.GetMessage("uploadingFiles"));
             uploadZipFiles(zips, false);
             File.Delete(zipFile);
+            inputZip.Dispose();
 
         }
 
@@ -964,13 +970,17 @@ namespace seltaRen
                             // disk.
                             if (uploadImage.Width > ptD.m_maxImgSize || uploadImage.Height > ptD.m_maxImgSize)
                             {
-                                uploadImage = ImageResize.ConstrainProportions(uploadImage, ptD.m_maxImgSize,
+                                newImage = ImageResize.ConstrainProportions(uploadImage, ptD.m_maxImgSize,
                             (uploadImage.Height > uploadImage.Width) ? ImageResize.Dimensions.Height : ImageResize.Dimensions.Width, ptD.m_imgCompressionLevel);
-                                uploadImage.Save(tmpPath, saveFmt);
+                                // the source file is free again before it is written over
+                                uploadImage.Dispose();
+                                newImage.Save(tmpPath, saveFmt);
                             }
                             else
                             {
                                 uploadImage.Dispose();
+                                // a picture that is small enough is zipped from its own file
+                                tmpPath = filepath;
                             }
                         }
                         catch (Exception ex)
@@ -1265,7 +1275,8 @@ namespace seltaRen
                                     else
                                         command.CommandText += ",'0,0'";
                                 }
-                                command.CommandText += ");";
+                                // A line of all 23 fields needs no default, and its last ", " goes.
+                                command.CommandText = command.CommandText.TrimEnd(' ', ',') + ");";
                                 command.ExecuteNonQuery();
 
                                 // Progress adds up characters per line, not bytes, and leaves out
@@ -1393,9 +1404,8 @@ namespace seltaRen
                         {
                             if ( logFileStream == null )
                             {
-                                // OpenOrCreate keeps any existing bytes past the newly written
-                                // length, so a longer earlier file leaves trailing data behind.
-                                logFileStream = new FileStream( m_logDestPath, FileMode.OpenOrCreate );
+                                // Create empties a file left by an earlier download.
+                                logFileStream = new FileStream( m_logDestPath, FileMode.Create );
                             }
                             bytes_written = getLogFilePart( xmlReader, bytes_written, logFileStream, m_sizeLog );
                             expectedPartID++;
@@ -1404,7 +1414,7 @@ namespace seltaRen
                         {
                             if ( changeLogFileStream == null )
                             {
-                                changeLogFileStream = new FileStream( m_changeLogDestPath, FileMode.OpenOrCreate );
+                                changeLogFileStream = new FileStream( m_changeLogDestPath, FileMode.Create );
                             }
                             bytes_written = getLogFilePart( xmlReader, bytes_written, changeLogFileStream, m_sizeChangeLog );
                             expectedPartID++;
@@ -1413,7 +1423,7 @@ namespace seltaRen
                         {
                             if (archiveLogStream == null)
                             {                                
-                                archiveLogStream = new FileStream(m_logDestPath.Replace(".log", ".archive.zip"), FileMode.OpenOrCreate);
+                                archiveLogStream = new FileStream(m_logDestPath.Replace(".log", ".archive.zip"), FileMode.Create);
                             }
                             // The archive part is reported against the change-log size, not
                             // m_sizeArchiveLog. That size only fixes the initial buffer length,
@@ -1425,7 +1435,7 @@ namespace seltaRen
                         {
                             if (XLSLogStream == null)
                             {
-                                XLSLogStream = new FileStream(m_logDestPath.Replace(".log", ".xls"), FileMode.OpenOrCreate);
+                                XLSLogStream = new FileStream(m_logDestPath.Replace(".log", ".xls"), FileMode.Create);
                             }
                             bytes_written = getLogFilePart(xmlReader, bytes_written, XLSLogStream, m_sizeXLSLog);
                             expectedPartID++;
@@ -1553,6 +1563,10 @@ namespace seltaRen
                     changeLogFileStream.Close();
                 if (logFileStream != null)
                     logFileStream.Close();
+                if (archiveLogStream != null)
+                    archiveLogStream.Close();
+                if (XLSLogStream != null)
+                    XLSLogStream.Close();
             }
         }
 
@@ -1653,7 +1667,7 @@ namespace seltaRen
                 StringReader strReader = new StringReader(replyString);
                 XmlTextReader xmlReader = null;
                 string xmlTag = "";
-                m_settings.m_openJobExistent = true;
+                m_settings.m_openJobExistent = false;
 
                 List<string> partnerList = new List<string>();
                 List<string> statuslist = new List<string>();
@@ -1820,11 +1834,11 @@ namespace seltaRen
                                 {
                                     statusName = xmlReader.ReadString();
                                     rawStatus = statusName;
-                                    // One job with a status outside IsJobOpen clears
+                                    // One job with a status in IsJobOpen sets
                                     // m_openJobExistent for the whole list.
-                                    if (!IsJobOpen(rawStatus))
+                                    if (IsJobOpen(rawStatus))
                                     {
-                                        m_settings.m_openJobExistent = false;
+                                        m_settings.m_openJobExistent = true;
                                     }
                                     statusName = getCustomizedState(rawStatus);
                                     // An empty filter list, meaning all jobs, collects every

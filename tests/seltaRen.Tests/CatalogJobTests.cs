@@ -68,6 +68,30 @@ namespace seltaRen.Tests
         }
 
         [Fact]
+        public void TheUploadPageSendsTheCatalogAndShowsItsProgressThroughItsOwnThread()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
+                settings.m_pathCatalog = Catalog("catalog.xml");
+                // the upload's worker thread may change the page only through the page's thread
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    UploadCatalog upload = new UploadCatalog(null, settings, null, false);
+                    Ui.Drive(() => upload.ShowDialog(), 60,
+                        () => Ui.Control<Label>(upload, "lAction").Text == Globals.RessourceHandler.GetMessage("uploadDone") && Ui.Control<Button>(upload, "pbImageUpload").Enabled);
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                }
+                Assert.Equal(3, server.Server.State.Data.Jobs.Single().New);
+            }
+        }
+
+        [Fact]
         public void ANewJobSupersedesThePartnersUnfinishedJobWhenTheUserAgrees()
         {
             using (TestServer server = new TestServer())

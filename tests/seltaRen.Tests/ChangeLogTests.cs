@@ -62,6 +62,53 @@ namespace seltaRen.Tests
         }
     
 
+        [Fact]
+        public void TheErrorLogDownloadsOverALongerOlderFileAndShowsInItsView()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings seller = Session.LoggedIn(server, "seller1", "seller-pass1");
+                seller.m_selectedPartner = Session.Partner(seller, "Buyer AG");
+                CatalogJobTests.Upload(seller, server, CatalogJobTests.Catalog("catalog.xml"));
+                Job job = Jobs.Find(seller, server.Server.State.Data.Jobs.Single().Id);
+                string log = Path.Combine(seller.m_workFolder, job.m_id + ".log");
+                File.WriteAllText(log, new string('x', 100000));
+                Download(seller, job);
+                string expected = File.ReadAllText(Path.Combine(server.Server.State.Dir("jobs"), job.m_id + ".log"));
+                Assert.Equal(expected, File.ReadAllText(log));
+
+                // the view's worker thread may change the window only through the window's thread
+                ShowLog view = new ShowLog(log, false, seller);
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    Ui.Drive(() => view.ShowDialog(), 60,
+                        () => Ui.Control<TextBox>(view, "tbErrorLog").Text == (expected == "" ? "No Errors occured." : expected));
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                }
+            }
+        }
+
+        [Fact]
+        public void AChangeLogLineWithAllFiveLowerBoundsIsImported()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.Start(server);
+                string chglog = Path.Combine(settings.m_workFolder, "9.chglog");
+                File.WriteAllText(chglog, string.Join("\t", Catalogs.ChangeLogColumns) + "\n"
+                    + "2026-12-01\tupdate\tA-100\tB-100\tSchraube" + new string('\t', 9) + "\t0.15\t0.12\t0.03\t25\t1\t10\t100\t1000\t10000\n");
+                Session.Call(new selriToProgressBar(settings, "9.log", "9.chglog", chglog.Replace(".chglog", ".log"), chglog, 0, 0, 0, 0), "createMdbFileFromChangeLogFile");
+                ShowLog view = new ShowLog(chglog, true, settings);
+                Ui.Drive(() => view.ShowDialog(), 60, () => Ui.Control<DataGridView>(view, "dataGridView").DataSource != null);
+                DataRow row = ((DataTable)Ui.Control<DataGridView>(view, "dataGridView").DataSource).Rows.Cast<DataRow>().Single();
+                Assert.Equal("A-100", row["a_supplier_aid"]);
+            }
+        }
+
         /// <summary>
         /// The aids ShowLog lists for the given filter settings, through its own query building
         /// and grid filling (what its search button runs).

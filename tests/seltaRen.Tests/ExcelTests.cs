@@ -118,6 +118,35 @@ namespace seltaRen.Tests
         }
 
         [Fact]
+        public void FeaturesPicturesWithoutTypeAndVariantsReachTheConvertedCatalog()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
+                // a feature column, a picture column without a type column, and a variant column
+                // whose cells hold value;supplement pairs
+                object[][] rows = Catalog(Article("X-1", "Schraube", "C62", 0.12), Article("X-2", "Mutter", "STK", 0.05))
+                    .Select((row, r) => row.Concat(new[] {
+                        new object[] { "Merkmal", "Bild", "Größe" },
+                        new object[] { "ARTICLE.ARTICLE_FEATURES.FEATURE.FNAME", "ARTICLE.MIME_INFO.MIME.MIME_SOURCE", "VARIANTS.Groesse.2" },
+                        new object[] { "rot", "x1.jpg", "klein;K|groß;G" },
+                        new object[] { "blau", "x2.jpg", "mittel;M" } }[r]).ToArray()).ToArray();
+                CatalogJobTests.Upload(settings, server, Workbook("catalog.xlsx", Sheet("Artikel", rows)));
+
+                JobRecord job = server.Server.State.Data.Jobs.Last();
+                System.Xml.Linq.XElement article = System.Xml.Linq.XDocument.Load(Path.Combine(server.Server.State.Dir("jobs"), job.Id + ".catalog.xml"))
+                    .Descendants("ARTICLE").First();
+                System.Xml.Linq.XElement feature = article.Descendants("FEATURE").Single(f => f.Element("FNAME1") != null);
+                Assert.Equal(new[] { "Merkmal", "1" }, new[] { (string)feature.Element("FNAME1"), (string)feature.Element("FORDER") });
+                System.Xml.Linq.XElement mime = article.Descendants("MIME").Single();
+                Assert.Equal(new[] { "image/jpeg", "x1.jpg" }, new[] { (string)mime.Element("MIME_TYPE"), (string)mime.Element("MIME_SOURCE") });
+                Assert.Equal(new[] { "klein K", "groß G" }, article.Descendants("VARIANT")
+                    .Select(v => (string)v.Element("FVALUE") + " " + (string)v.Element("SUPPLIER_AID_SUPPLEMENT")));
+            }
+        }
+
+        [Fact]
         public void ClusterPriceSheetsNeedNumericAmounts()
         {
             using (TestServer server = new TestServer())

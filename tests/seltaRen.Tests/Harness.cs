@@ -103,6 +103,13 @@ namespace seltaRen.Tests
             return null;
         }
 
+        /// <summary>The login window, with a seltaRen.ini that names the work folder.</summary>
+        public static Login LoginWindow(Settings settings)
+        {
+            File.WriteAllText(Path.Combine(TestHome.Config, "catman", "seltaRen.ini"), "<INIT_FILE><WORKING_PATH>" + settings.m_workFolder + "</WORKING_PATH></INIT_FILE>");
+            return new Login(null, settings);
+        }
+
         public static Settings LoggedIn(TestServer server, string user, string password)
         {
             Settings settings = Start(server);

@@ -44,8 +44,33 @@ namespace seltaRen.Tests
                     {
                         if (!loaded()) return false;
                         finished = Rows(menu);
-                        Ui.Control<ListView>(menu, "liJobView").Items[0].Selected = true;
+                        // one open job among them
+                        Assert.True(settings.m_openJobExistent);
+                        // the last partner chosen, then its list shortened by a profile the
+                        // server no longer has
+                        Ui.Control<ComboBox>(menu, "cbSellerBuyer").SelectedIndex = 2;
+                        shown = DateTime.Now;
+                        return true;
+                    },
+                    () =>
+                    {
+                        if (!loaded()) return false;
+                        server.Server.State.Profiles.RemoveAll(p => p.ArticleChangeProfile == "4711");
+                        Ui.Click(menu, "pbRefresh");
+                        shown = DateTime.Now;
+                        return true;
+                    },
+                    () =>
+                    {
+                        if (!loaded()) return false;
+                        ComboBox partners = Ui.Control<ComboBox>(menu, "cbSellerBuyer");
+                        Assert.Equal(new[] { 2, 0 }, new[] { partners.Items.Count, partners.SelectedIndex });
+                        ListViewItem item = Ui.Control<ListView>(menu, "liJobView").Items[0];
+                        item.Selected = true;
                         Assert.True(Ui.Control<Button>(menu, "pbEditJob").Enabled, "a selected job can't be edited");
+                        item.Selected = false;
+                        Assert.False(Ui.Control<Button>(menu, "bHistory").Enabled || Ui.Control<Button>(menu, "pbEditJob").Enabled, "with no job selected a job can be edited");
+                        item.Selected = true;
                         Ui.Click(menu, "pbEditJob");
                         return true;
                     },

@@ -42,6 +42,45 @@ namespace seltaRen.Tests
         }
 
         [Fact]
+        public void AWrongPasswordInTheLoginWindowIsShownThereAndTheDebugDownloadOpensNothing()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.Start(server);
+                Login login = Session.LoginWindow(settings);
+                bool clicked = false;
+                // the login's worker thread may change the window only through the window's thread
+                Control.CheckForIllegalCrossThreadCalls = true;
+                try
+                {
+                    Ui.Answering(() => Ui.Drive(() => login.ShowDialog(), 60,
+                        () =>
+                        {
+                            Ui.Control<TextBox>(login, "tbUsername").Text = "seller1";
+                            Ui.Control<TextBox>(login, "tbPassword").Text = "wrong-pass";
+                            Ui.Click(login, "bForward");
+                            return true;
+                        },
+                        () => Ui.Control<Label>(login, "lStatus").Text == Globals.RessourceHandler.GetError("loginError")
+                            && Ui.Control<Button>(login, "bForward").Enabled && Ui.Control<TextBox>(login, "tbPassword").Enabled,
+                        // the version query fails as well: its error is shown, and no address is
+                        // built (clicked here, so that an exception of the click fails the test)
+                        () =>
+                        {
+                            if (clicked) return false;
+                            clicked = true;
+                            Ui.Control<Button>(login, "btnDownloadDbg").PerformClick();
+                            return true;
+                        }));
+                }
+                finally
+                {
+                    Control.CheckForIllegalCrossThreadCalls = false;
+                }
+            }
+        }
+
+        [Fact]
         public void ServerErrorsAreTranslatedAndExtendedCodesKeepTheServerText()
         {
             using (TestServer server = new TestServer())
@@ -102,6 +141,20 @@ namespace seltaRen.Tests
                 Assert.Equal("proxy.local", next.m_proxyHost);
                 Assert.Equal(3128, next.m_proxyPort);
                 Assert.Equal("en", next.m_language);
+
+                // no language chosen in the list: the rest is saved, the language kept
+                prefs = new Prefs(new Form(), next);
+                Ui.Drive(() => prefs.ShowDialog(), 30,
+                    () =>
+                    {
+                        Ui.Control<ComboBox>(prefs, "cbLanguage").SelectedIndex = -1;
+                        Ui.Control<TextBox>(prefs, "tbProxyHost").Text = "proxy2.local";
+                        Ui.Click(prefs, "bSave");
+                        return true;
+                    },
+                    () => !prefs.Visible);
+                next = new Settings(new string[0]);
+                Assert.Equal(new[] { "proxy2.local", "en" }, new[] { next.m_proxyHost, next.m_language });
 
                 settings = new Settings(new string[0]);
                 settings.m_uploadURL = server.Url;

@@ -23,8 +23,7 @@ namespace seltaRen.Tests
             using (TestServer server = new TestServer())
             {
                 Settings settings = Session.Start(server);
-                File.WriteAllText(Path.Combine(TestHome.Config, "catman", "seltaRen.ini"), "<INIT_FILE><WORKING_PATH>" + settings.m_workFolder + "</WORKING_PATH></INIT_FILE>");
-                Login login = new Login(null, settings);
+                Login login = Session.LoginWindow(settings);
                 Menu first = null;
                 DateTime shown = DateTime.MaxValue;
                 Func<bool> logIn = () =>

@@ -35,11 +35,15 @@ namespace seltaRen.Tests
                 Directory.CreateDirectory(folder);
                 string big = Picture(folder, "big.jpg", 1600, 900, ImageFormat.Jpeg);
                 string small = Picture(folder, "small.png", 200, 100, ImageFormat.Png);
+                Picture(folder, "scan.tif", 200, 100, ImageFormat.Tiff);
                 string single = Picture(root, "single.jpg", 300, 400, ImageFormat.Jpeg);
                 string zip = Path.Combine(root, "more.zip");
                 string inZip = Picture(root, "tall.jpg", 500, 1200, ImageFormat.Jpeg);
                 using (ZipArchive archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+                {
                     archive.CreateEntryFromFile(inZip, "tall.jpg");
+                    archive.CreateEntryFromFile(Picture(root, "wide.jpg", 1600, 400, ImageFormat.Jpeg), "WIDE.JPG");
+                }
                 List<string> paths = new List<string> { folder, single, zip };
 
                 // a seller with one partner profile: the upload needs no partner choice
@@ -57,7 +61,12 @@ namespace seltaRen.Tests
                 string[] stored = Directory.GetFiles(Path.Combine(server.StateDir, "pictures", "4711"));
                 Assert.Equal(2, stored.Length);
                 string[] entries = stored.SelectMany(z => ZipFile.OpenRead(z).Entries.Select(e => e.Name)).OrderBy(n => n).ToArray();
-                Assert.Equal(new[] { "big.jpg", "single.jpg", "small.png", "tall.jpg" }, entries);
+                // a TIFF goes as PNG; an upper-case extension in a zip is a picture too
+                Assert.Equal(new[] { "big.jpg", "scan.png", "single.jpg", "small.png", "tall.jpg", "WIDE.JPG" }, entries);
+                ZipArchiveEntry wide = stored.SelectMany(z => ZipFile.OpenRead(z).Entries).Single(e => e.Name == "WIDE.JPG");
+                using (Stream data = wide.Open())
+                using (Image shrunk = Image.FromStream(data))
+                    Assert.Equal(new Size(800, 200), shrunk.Size);
                 using (Image shrunk = Image.FromFile(big))
                     Assert.Equal(new Size(800, 450), shrunk.Size);
                 using (Image kept = Image.FromFile(small))

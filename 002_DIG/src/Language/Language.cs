@@ -1898,7 +1898,7 @@ namespace Language
 							textOut = "Fehler: BMECat erstellen";
 							break;
 						default: // English
-							textOut = "Abort";
+							textOut = "Error: Create BMECat";
 							break;
 					}
 					break;

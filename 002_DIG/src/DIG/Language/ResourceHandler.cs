@@ -19,11 +19,12 @@ namespace DIG.Language {
         public void GetResourceManager(Type callingType, string resourceNamespace)
         {
 			Assembly assembly = callingType.Assembly;
-			// The base names are the namespace plus ".Dialogs", ".Messages" or ".Errors", read
-			// from the calling type's assembly.
+			// The base names are the namespace plus ".Dialogs", ".Messages", ".Errors" or
+			// ".Bitmaps", read from the calling type's assembly.
 			rmDialogs = new ResourceManager(resourceNamespace+".Dialogs", assembly );
 			rmMessages = new ResourceManager(resourceNamespace+".Messages", assembly );
 			rmErrors = new ResourceManager(resourceNamespace+".Errors", assembly );
+			rmBitmaps = new ResourceManager(resourceNamespace+".Bitmaps", assembly );
         }
       
         
