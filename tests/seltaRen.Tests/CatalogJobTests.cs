@@ -76,17 +76,12 @@ namespace seltaRen.Tests
                 settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
                 settings.m_pathCatalog = Catalog("catalog.xml");
                 // the upload's worker thread may change the page only through the page's thread
-                Control.CheckForIllegalCrossThreadCalls = true;
-                try
+                Ui.CheckingThreads(() =>
                 {
                     UploadCatalog upload = new UploadCatalog(null, settings, null, false);
                     Ui.Drive(() => upload.ShowDialog(), 60,
                         () => Ui.Control<Label>(upload, "lAction").Text == Globals.RessourceHandler.GetMessage("uploadDone") && Ui.Control<Button>(upload, "pbImageUpload").Enabled);
-                }
-                finally
-                {
-                    Control.CheckForIllegalCrossThreadCalls = false;
-                }
+                });
                 Assert.Equal(3, server.Server.State.Data.Jobs.Single().New);
             }
         }

@@ -79,16 +79,8 @@ namespace seltaRen.Tests
 
                 // the view's worker thread may change the window only through the window's thread
                 ShowLog view = new ShowLog(log, false, seller);
-                Control.CheckForIllegalCrossThreadCalls = true;
-                try
-                {
-                    Ui.Drive(() => view.ShowDialog(), 60,
-                        () => Ui.Control<TextBox>(view, "tbErrorLog").Text == (expected == "" ? "No Errors occured." : expected));
-                }
-                finally
-                {
-                    Control.CheckForIllegalCrossThreadCalls = false;
-                }
+                Ui.CheckingThreads(() => Ui.Drive(() => view.ShowDialog(), 60,
+                    () => Ui.Control<TextBox>(view, "tbErrorLog").Text == (expected == "" ? "No Errors occured." : expected)));
             }
         }
 

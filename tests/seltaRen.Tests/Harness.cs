@@ -175,6 +175,23 @@ namespace seltaRen.Tests
         }
 
         /// <summary>
+        /// Runs action with the cross-thread check that .NET applies, which the program turns off:
+        /// a worker thread that touches a window then throws.
+        /// </summary>
+        public static void CheckingThreads(Action action)
+        {
+            System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = true;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Windows.Forms.Control.CheckForIllegalCrossThreadCalls = false;
+            }
+        }
+
+        /// <summary>
         /// Clicks the button after the current timer tick, so that a modal form it opens does not
         /// hold up the next steps.
         /// </summary>

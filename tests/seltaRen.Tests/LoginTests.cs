@@ -50,33 +50,25 @@ namespace seltaRen.Tests
                 Login login = Session.LoginWindow(settings);
                 bool clicked = false;
                 // the login's worker thread may change the window only through the window's thread
-                Control.CheckForIllegalCrossThreadCalls = true;
-                try
-                {
-                    Ui.Answering(() => Ui.Drive(() => login.ShowDialog(), 60,
-                        () =>
-                        {
-                            Ui.Control<TextBox>(login, "tbUsername").Text = "seller1";
-                            Ui.Control<TextBox>(login, "tbPassword").Text = "wrong-pass";
-                            Ui.Click(login, "bForward");
-                            return true;
-                        },
-                        () => Ui.Control<Label>(login, "lStatus").Text == Globals.RessourceHandler.GetError("loginError")
-                            && Ui.Control<Button>(login, "bForward").Enabled && Ui.Control<TextBox>(login, "tbPassword").Enabled,
-                        // the version query fails as well: its error is shown, and no address is
-                        // built (clicked here, so that an exception of the click fails the test)
-                        () =>
-                        {
-                            if (clicked) return false;
-                            clicked = true;
-                            Ui.Control<Button>(login, "btnDownloadDbg").PerformClick();
-                            return true;
-                        }));
-                }
-                finally
-                {
-                    Control.CheckForIllegalCrossThreadCalls = false;
-                }
+                Ui.CheckingThreads(() => Ui.Answering(() => Ui.Drive(() => login.ShowDialog(), 60,
+                    () =>
+                    {
+                        Ui.Control<TextBox>(login, "tbUsername").Text = "seller1";
+                        Ui.Control<TextBox>(login, "tbPassword").Text = "wrong-pass";
+                        Ui.Click(login, "bForward");
+                        return true;
+                    },
+                    () => Ui.Control<Label>(login, "lStatus").Text == Globals.RessourceHandler.GetError("loginError")
+                        && Ui.Control<Button>(login, "bForward").Enabled && Ui.Control<TextBox>(login, "tbPassword").Enabled,
+                    // the version query fails as well: its error is shown, and no address is
+                    // built (clicked here, so that an exception of the click fails the test)
+                    () =>
+                    {
+                        if (clicked) return false;
+                        clicked = true;
+                        Ui.Control<Button>(login, "btnDownloadDbg").PerformClick();
+                        return true;
+                    })));
             }
         }
 
