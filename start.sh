@@ -6,7 +6,7 @@
 set -e
 cd "$(dirname "$0")"
 ROOT=$(pwd)
-dotnet build -v q 001_seltaRen/seltaRen.csproj >/dev/null
+dotnet build -v q seltaRen/seltaRen.csproj >/dev/null
 dotnet build -v q stubs/server/CatalogServer.csproj >/dev/null
 dotnet build -v q stubs/smtp/SmtpSink.csproj >/dev/null
 for host in upload.example catman.example mailhub.example; do
@@ -22,7 +22,7 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null; then
 fi
 sleep 1
 export MONO_IOMAP=all LANG=C.UTF-8 PATH="$ROOT/stubs/explorer:$PATH"
-cd 001_seltaRen/bin/Debug/net48
+cd seltaRen/bin/Debug/net48
 if [ -z "$DISPLAY" ]; then
   exec xvfb-run -a mono seltaRen.exe "$@"
 fi
