@@ -61,7 +61,7 @@ namespace seltaRen
 				if (m_bmeCatalogXml.isCatalogStructure(head[0]))
 				{
 					lAction.Text = Globals.RessourceHandler.GetMessage("writeCatalogStructure");
-					getCatalogStructureDataFromXs9WorkSheet(ws, 2);
+					getCatalogStructureDataFromXl9WorkSheet(ws, 2);
 					continue;
 				}
 

@@ -2719,7 +2719,7 @@ namespace seltaRen
 		/// <param name="workSheet">Tabellenblatt mit der Katalogstruktur.</param>
 		/// <param name="startRow">Zeilenindex, ab dem gelesen wird.</param>
 		/// <returns>Anzahl gefundener Fehler.</returns>
-		private int getCatalogStructureDataFromXs9WorkSheet(Excel.Worksheet workSheet, int startRow)
+		private int getCatalogStructureDataFromXl9WorkSheet(Excel.Worksheet workSheet, int startRow)
 		{
 			int errCnt=0;
 
