@@ -1600,7 +1600,6 @@ namespace seltaRen
             if (m_data[(int) eArticleDefinitionIndex.intrastatNumber] != null && m_data[(int) eArticleDefinitionIndex.intrastatNumber].Length > 0)
             {
                 m_xmlWriter.WriteStartElement("UDX.Intrastat_Nummer");
-                string p = convertValue(m_data[(int) eArticleDefinitionIndex.intrastatNumber]);
                 m_xmlWriter.WriteString(convertValue(m_data[(int) eArticleDefinitionIndex.intrastatNumber]));
                 m_xmlWriter.WriteEndElement();
             }

@@ -872,7 +872,7 @@ namespace seltaRen
 
                     for (int index = 0; index < cbStatus.Items.Count; index++)
                     {
-                        string item = (string)this.cbStatus.GetItemText((this.cbStatus.Items[index]));
+                        string item = this.cbStatus.GetItemText(this.cbStatus.Items[index]);
                         // Matching uses Contains, so the first item whose text includes state is
                         // chosen, and a partial string can match. When nothing matches, the
                         // selection stays as it was.

@@ -21,9 +21,7 @@ namespace seltaRen
         /// <param name="parent">
         /// Die Hauptform zum zentrieren
         /// </param>
-#pragma warning disable CS0628 // New protected member declared in sealed type
         public PleaseWait(Form parent)
-#pragma warning restore CS0628 // New protected member declared in sealed type
         {
             // Must run first, because the centering below reads this.Size, which
             // InitializeComponent sets.

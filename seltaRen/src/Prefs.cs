@@ -52,9 +52,7 @@ namespace seltaRen
         /// <param name="settings">
         /// Persönliche Einstellungen des Nutzers
         /// </param>
-#pragma warning disable CS0628 // New protected member declared in sealed type
         public Prefs(Form parent, Settings settings)
-#pragma warning restore CS0628 // New protected member declared in sealed type
         {
             InitializeComponent();
             

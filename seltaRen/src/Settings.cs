@@ -266,8 +266,7 @@ namespace seltaRen
         private string loadLanguage()
         {
             string settingspath = Path.Combine(m_brinovoDir, Globals.iniFile);
-            string lang = Globals.IniReadString("Language", "Language", "empty", settingspath);
-            return lang;
+            return Globals.IniReadString("Language", "Language", "empty", settingspath);
         }
 
         /// <summary>

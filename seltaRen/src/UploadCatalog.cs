@@ -162,7 +162,7 @@ namespace seltaRen
             this.bHelp.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Silver;
             this.bHelp.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Gray;
             this.bHelp.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.bHelp.Font = new System.Drawing.Font("Microsoft Sans Serif", (float)(8.25F), System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.bHelp.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.bHelp.ForeColor = System.Drawing.Color.Black;
             this.bHelp.Location = new System.Drawing.Point(8, 448);
             this.bHelp.Name = "bHelp";
@@ -177,7 +177,7 @@ namespace seltaRen
             this.bBack.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Silver;
             this.bBack.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Gray;
             this.bBack.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.bBack.Font = new System.Drawing.Font("Microsoft Sans Serif", (float)(8.25F), System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.bBack.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.bBack.ForeColor = System.Drawing.Color.Black;
             this.bBack.Location = new System.Drawing.Point(345, 448);
             this.bBack.Name = "bBack";
@@ -193,7 +193,7 @@ namespace seltaRen
             this.pbImageUpload.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Silver;
             this.pbImageUpload.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Gray;
             this.pbImageUpload.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.pbImageUpload.Font = new System.Drawing.Font("Microsoft Sans Serif", (float)(8.25F), System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.pbImageUpload.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.pbImageUpload.ForeColor = System.Drawing.Color.Black;
             this.pbImageUpload.Location = new System.Drawing.Point(426, 448);
             this.pbImageUpload.Name = "pbImageUpload";
@@ -209,7 +209,7 @@ namespace seltaRen
             this.bExit.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Silver;
             this.bExit.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Gray;
             this.bExit.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.bExit.Font = new System.Drawing.Font("Microsoft Sans Serif", (float)(8.25F), System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.bExit.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.bExit.ForeColor = System.Drawing.Color.Black;
             this.bExit.Location = new System.Drawing.Point(552, 448);
             this.bExit.Name = "bExit";
@@ -278,7 +278,7 @@ namespace seltaRen
             this.bAbort.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Silver;
             this.bAbort.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Gray;
             this.bAbort.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.bAbort.Font = new System.Drawing.Font("Microsoft Sans Serif", (float)(8.25F), System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.bAbort.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.bAbort.ForeColor = System.Drawing.Color.Black;
             this.bAbort.Location = new System.Drawing.Point(88, 448);
             this.bAbort.Name = "bAbort";
@@ -295,7 +295,7 @@ namespace seltaRen
             this.pbNewUpload.FlatAppearance.MouseDownBackColor = System.Drawing.Color.Silver;
             this.pbNewUpload.FlatAppearance.MouseOverBackColor = System.Drawing.Color.Gray;
             this.pbNewUpload.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-            this.pbNewUpload.Font = new System.Drawing.Font("Microsoft Sans Serif", (float)(8.25F), System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.pbNewUpload.Font = new System.Drawing.Font("Microsoft Sans Serif", 8.25F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.pbNewUpload.ForeColor = System.Drawing.Color.Black;
             this.pbNewUpload.Location = new System.Drawing.Point(231, 448);
             this.pbNewUpload.Name = "pbNewUpload";

@@ -567,7 +567,7 @@ namespace seltaRen
             System.Console.WriteLine("call uploadZippedPictures list size " + files.Count.ToString());
             setLabelText(Globals.RessourceHandler.GetMessage("compressingFilesAndCreatingPack"));
             setDivideValue(files.Count);
-            setMinMaxValue(0, (int)files.Count / m_divide);
+            setMinMaxValue(0, files.Count / m_divide);
             int zipCount = 1;
             long nowSize = 0;
             List<string> zips = new List<string>();
@@ -672,7 +672,7 @@ namespace seltaRen
 
             setDivideValue(zips.Count);
             // The bar now counts zip archives.
-            setMinMaxValue(0, (int)zips.Count / m_divide);
+            setMinMaxValue(0, zips.Count / m_divide);
             progress = 0;
             setValue(progress);
 
@@ -942,7 +942,7 @@ namespace seltaRen
                         System.Console.WriteLine("uploadPictures add ZIP " + filepath);
                         uploadBigZip(filepath);
                         setDivideValue(uploadPathWorkList.Count);
-                        this.setMinMaxValue(0, (int)uploadPathWorkList.Count / m_divide);
+                        this.setMinMaxValue(0, uploadPathWorkList.Count / m_divide);
                         progress++;
                         setValue(progress);
                         continue;

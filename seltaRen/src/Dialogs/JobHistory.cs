@@ -8,7 +8,7 @@ namespace seltaRen.Dialogs
 {
   public class JobHistory : Form
   {
-    private IContainer components = (IContainer) null;
+    private IContainer components = null;
     private ListView jobHistoryList;
     private Button CloseDialog;
     private ColumnHeader colDatetime;
@@ -21,13 +21,13 @@ namespace seltaRen.Dialogs
       // Each dictionary becomes one row; its values fill the columns in the dictionary's
       // enumeration order, so the first three land under date, status and user and any extra
       // values get no visible column.
-      foreach (Dictionary<string, string> keyValuePairs in jobHistory)
+      foreach (Dictionary<string, string> entry in jobHistory)
       {
-        List<string> stringList = new List<string>();
-        foreach (KeyValuePair<string, string> keyValuePair in keyValuePairs)
-          stringList.Add(keyValuePair.Value);
-        Console.WriteLine("Job History " + stringList.ToString());
-        this.jobHistoryList.Items.Add(new ListViewItem(stringList.ToArray()));
+        List<string> values = new List<string>();
+        foreach (KeyValuePair<string, string> keyValuePair in entry)
+          values.Add(keyValuePair.Value);
+        Console.WriteLine("Job History " + values.ToString());
+        this.jobHistoryList.Items.Add(new ListViewItem(values.ToArray()));
       }
     }
 
@@ -85,8 +85,8 @@ namespace seltaRen.Dialogs
       this.AutoScaleMode = AutoScaleMode.Font;
       this.BackColor = SystemColors.ControlLightLight;
       this.ClientSize = new Size(852, 272);
-      this.Controls.Add((Control) this.CloseDialog);
-      this.Controls.Add((Control) this.jobHistoryList);
+      this.Controls.Add(this.CloseDialog);
+      this.Controls.Add(this.jobHistoryList);
       this.FormBorderStyle = FormBorderStyle.FixedDialog;
       this.MaximizeBox = false;
       this.MinimizeBox = false;

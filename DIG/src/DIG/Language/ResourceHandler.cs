@@ -145,8 +145,7 @@ namespace DIG.Language {
 		
 		public Bitmap GetBitmap(string resourceName) 
 		{
-			object o = null;
-			o = rmBitmaps.GetObject(resourceName);
+			object o = rmBitmaps.GetObject(resourceName);
 			
 			// Both a missing resource and a non-bitmap object end in an exception.
 			if(o is Bitmap)
