@@ -183,7 +183,7 @@ namespace seltaRen
             {
                 loadErrorLog();
             }
-            this.Invoke(new MethodInvoker(delegate { pbSearch.Enabled = true; }));
+            Globals.onFormThread(this, delegate { pbSearch.Enabled = true; });
         }
 
         /// <summary>

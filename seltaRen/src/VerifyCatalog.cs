@@ -2265,21 +2265,10 @@ namespace seltaRen
 				// This call also sorts catDefs into the column order of the sheet, which
 				// xl9VerifyCatalogData depends on.
 				Excel.Worksheet worksheet = xl9FindCatalogWorksheetAndSortDefs(xlWorksheets, catDefs, out workSheet);
+				// If no worksheet matches the template, the error is returned; the finally below
+				// closes the workbook without saving and quits Excel.
 				if (worksheet == null)
 				{
-					// If no worksheet matches the template, the workbook is closed without saving and
-					// Excel is quit before the error is returned.
-					if (workBook != null)
-					{
-						workBook.Close(false, pathCatalog, null);
-						workBook=null;
-					}
-					if(xlApp != null)
-					{
-						xlApp.Quit();
-						xlApp=null;
-
-					}
 					return Globals.RessourceHandler.GetError("catalogDefinitionNotFound");
 				}
 				else
@@ -2289,14 +2278,6 @@ namespace seltaRen
 					// failed even when some articles were correct.
 					if (cnt > 0)
 						errStr = string.Format(Globals.RessourceHandler.GetError("nErrorsFound"), cnt);
-
-					if(workBook != null)
-						workBook.Close(false, pathCatalog, null);
-					workBook=null;
-
-					if(xlApp != null)
-						xlApp.Quit();
-					xlApp=null;
 				}
 			}
 			finally

@@ -811,8 +811,9 @@ namespace seltaRen
                         throw;
                     }
                 }
-                if (filename.ToLower().EndsWith(".jpg") || filename.ToLower().EndsWith(".eps") || filename.ToLower().EndsWith(".png") || filename.ToLower().EndsWith(".gif") ||
-                    filename.ToLower().EndsWith(".jpeg") || filename.ToLower().EndsWith(".bmp") || filename.ToLower().EndsWith(".tif"))
+                string lowerName = filename.ToLower();
+                if (lowerName.EndsWith(".jpg") || lowerName.EndsWith(".eps") || lowerName.EndsWith(".png") || lowerName.EndsWith(".gif") ||
+                    lowerName.EndsWith(".jpeg") || lowerName.EndsWith(".bmp") || lowerName.EndsWith(".tif"))
                 {
                     try
                     {
