@@ -47,6 +47,9 @@ namespace seltaRen
         {
             if (m_excel)
             {
+                // as the provider does, a workbook in a folder that does not exist fails here
+                if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(m_path))))
+                    throw new DirectoryNotFoundException("Could not find a part of the path '" + m_path + "'.");
                 if (File.Exists(m_path))
                     using (FileStream fs = File.OpenRead(m_path))
                         m_workbook = new HSSFWorkbook(fs);

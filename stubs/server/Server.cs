@@ -31,7 +31,7 @@ namespace CatalogServer
     {
         private const string Magic = "eKatalog seltaRen";
         private const int LogPartSize = 64 * 1024;
-        private static readonly string[] Terminal = { "finished", "seller-rejected", "buyer-rejected", "canceled-by-seller", "canceled-by-dig", "canceled-by-timeout", "expired", "superseded" };
+        private static readonly string[] Terminal = { "finished", "seller-rejected", "buyer-rejected", "canceled-by-seller", "canceled-by-dig", "canceled-by-timeout", "expired" };
 
         private HttpListener m_listener;
         private readonly object m_lock = new object();
@@ -515,7 +515,7 @@ namespace CatalogServer
             foreach (JobRecord older in State.Data.Jobs.Where(j => !Terminal.Contains(j.Status)
                 && State.Profiles.Any(p => p.Id == j.ProfileId && p.ArticleChangeProfile == profile.ArticleChangeProfile && p.ServerId == profile.ServerId)))
             {
-                older.Status = "superseded";
+                older.Status = "canceled-by-seller";
                 older.History.Add(new HistoryEntry { DateTime = job.Date, Status = older.Status, User = user.Name });
             }
             job.History.Add(new HistoryEntry { DateTime = job.Date, Status = "catalogUploaded", User = user.Name });

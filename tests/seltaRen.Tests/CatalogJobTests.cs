@@ -101,8 +101,8 @@ namespace seltaRen.Tests
                 string asked = Ui.Answering(() => Upload(settings, server, Catalog("catalog2.xml"), true, null, menu), "Yes").Single();
                 Assert.Contains(Globals.RessourceHandler.GetMessage("unfinishedJob"), asked);
 
-                Assert.Equal("superseded", Jobs.Find(settings, older).m_origStatus);
-                Assert.Equal("superseded", server.Server.State.Data.Jobs.Single(j => j.Id == older).History.Last().Status);
+                Assert.Equal("canceled-by-seller", Jobs.Find(settings, older).m_origStatus);
+                Assert.Equal("canceled-by-seller", server.Server.State.Data.Jobs.Single(j => j.Id == older).History.Last().Status);
                 Assert.Equal("waiting-for-seller-commit", server.Server.State.Data.Jobs.Last().Status);
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -190,11 +191,18 @@ namespace seltaRen.Tests
                 Job job = SecondJob(server, out seller);
                 ShowLog view = new ShowLog(Download(seller, job), true, seller);
                 string xls = Path.Combine(seller.m_workFolder, "export.xls");
-                Ui.Drive(() => view.ShowDialog(), 60,
+                string missing = Path.Combine(seller.m_workFolder, "nosuchdir", "cl.xls");
+                // a file in a folder that does not exist: the error shows, the export window
+                // closes and the next export works
+                List<string> shown = Ui.Answering(() => Ui.Drive(() => view.ShowDialog(), 60,
                     () => Ui.Control<DataGridView>(view, "dataGridView").DataSource != null,
                     () => { Ui.Click(view, "pbExport"); return true; },
+                    () => SaveAs(missing),
+                    () => !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible),
+                    () => { Ui.Click(view, "pbExport"); return true; },
                     () => SaveAs(xls),
-                    () => File.Exists(xls) && !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible));
+                    () => File.Exists(xls) && !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible)));
+                Assert.Contains(shown, text => text.Contains(missing));
                 using (FileStream file = File.OpenRead(xls))
                 {
                     NPOI.HSSF.UserModel.HSSFWorkbook book = new NPOI.HSSF.UserModel.HSSFWorkbook(file);
