@@ -93,6 +93,9 @@ namespace seltaRen
         /// </summary>
         void timer_elapsed(object sender, ElapsedEventArgs e)
         {
+            // The tick comes with the timer thread's UI culture; the countdown text and the reload
+            // thread need the chosen language, as Login_Load sets it.
+            Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo(m_settings.m_language, true);
             if (this.Visible && !m_imageUpload)
             {
                 --m_timerCountDown;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -82,6 +83,55 @@ namespace seltaRen.Tests
                 Assert.Equal(Globals.RessourceHandler.GetMessage("waitingForSellerCommit"), row[3]);
                 row = Assert.Single(finished);
                 Assert.Equal(new[] { "Second Buyer KG", Globals.RessourceHandler.GetMessage("sellerCanceled"), aborted }, new[] { row[1], row[3], row[4] });
+            }
+        }
+
+        [Fact]
+        public void TheAutomaticRefreshReloadsTheSameJobsInTheChosenLanguage()
+        {
+            using (TestServer server = new TestServer())
+            {
+                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
+                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
+                settings.m_selectedPartner = Session.Partner(settings, "Second Buyer KG");
+                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
+                // English chosen, as Startup sets it
+                settings.m_language = "en";
+                System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en", true);
+                string noSelection = "[" + Globals.RessourceHandler.GetString("iNoSelection") + "]";
+                string refresh = Globals.RessourceHandler.GetString("Menu_pbRefresh");
+
+                Menu menu = new Menu(null, settings);
+                FieldInfo countDown = typeof(Menu).GetField("m_timerCountDown", BindingFlags.NonPublic | BindingFlags.Instance);
+                string[][] before = null, after = null;
+                string countDownText = null;
+                DateTime shown = DateTime.MaxValue;
+                Ui.Drive(() => menu.ShowDialog(), 60,
+                    () => { shown = DateTime.Now; return true; },
+                    () =>
+                    {
+                        if (!Jobs.Loaded(menu, shown)) return false;
+                        before = Rows(menu);
+                        // the countdown two ticks before the timed reload
+                        countDown.SetValue(menu, 2);
+                        Ui.Control<CheckBox>(menu, "cbDisableUpdate").Checked = true;
+                        return true;
+                    },
+                    () => (int)countDown.GetValue(menu) > 2 && Jobs.Loaded(menu),
+                    () =>
+                    {
+                        if ((int)countDown.GetValue(menu) == 60) return false;
+                        after = Rows(menu);
+                        countDownText = Ui.Control<Button>(menu, "pbRefresh").Text;
+                        Assert.Equal(noSelection, Ui.Control<ComboBox>(menu, "cbStatus").Items[0]);
+                        Assert.Equal(noSelection, Ui.Control<ComboBox>(menu, "cbSellerBuyer").Items[0]);
+                        return true;
+                    });
+
+                Assert.Equal(2, before.Length);
+                Assert.Equal(before, after);
+                Assert.StartsWith(refresh + "(", countDownText);
             }
         }
     }
