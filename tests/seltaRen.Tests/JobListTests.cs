@@ -14,16 +14,24 @@ namespace seltaRen.Tests
                 .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
         }
 
+        /// <summary>seller1 logged in, after an upload for each of the two partners.</summary>
+        private static Settings SellerWithAJobForEachPartner(TestServer server)
+        {
+            Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
+            foreach (string partner in new[] { "Buyer AG", "Second Buyer KG" })
+            {
+                settings.m_selectedPartner = Session.Partner(settings, partner);
+                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
+            }
+            return settings;
+        }
+
         [Fact]
         public void TheMenuListsOpenAndFinishedJobsWithPartnerAndLocalizedStatus()
         {
             using (TestServer server = new TestServer())
             {
-                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
-                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
-                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
-                settings.m_selectedPartner = Session.Partner(settings, "Second Buyer KG");
-                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
+                Settings settings = SellerWithAJobForEachPartner(server);
                 string aborted = server.Server.State.Data.Jobs.Last().Id;
                 Assert.Null(EditJobTests.Act(settings, Jobs.Find(settings, aborted), "rbAbort", ""));
 
@@ -91,11 +99,7 @@ namespace seltaRen.Tests
         {
             using (TestServer server = new TestServer())
             {
-                Settings settings = Session.LoggedIn(server, "seller1", "seller-pass1");
-                settings.m_selectedPartner = Session.Partner(settings, "Buyer AG");
-                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
-                settings.m_selectedPartner = Session.Partner(settings, "Second Buyer KG");
-                CatalogJobTests.Upload(settings, server, CatalogJobTests.Catalog("catalog.xml"));
+                Settings settings = SellerWithAJobForEachPartner(server);
                 // English chosen, as Startup sets it
                 settings.m_language = "en";
                 System.Threading.Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo("en", true);
