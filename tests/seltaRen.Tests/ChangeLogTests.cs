@@ -192,16 +192,17 @@ namespace seltaRen.Tests
                 ShowLog view = new ShowLog(Download(seller, job), true, seller);
                 string xls = Path.Combine(seller.m_workFolder, "export.xls");
                 string missing = Path.Combine(seller.m_workFolder, "nosuchdir", "cl.xls");
+                Func<bool> exportClosed = () => !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible);
                 // a file in a folder that does not exist: the error shows, the export window
                 // closes and the next export works
                 List<string> shown = Ui.Answering(() => Ui.Drive(() => view.ShowDialog(), 60,
                     () => Ui.Control<DataGridView>(view, "dataGridView").DataSource != null,
                     () => { Ui.Click(view, "pbExport"); return true; },
                     () => SaveAs(missing),
-                    () => !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible),
+                    exportClosed,
                     () => { Ui.Click(view, "pbExport"); return true; },
                     () => SaveAs(xls),
-                    () => File.Exists(xls) && !Application.OpenForms.OfType<selriToProgressBar>().Any(f => f.Visible)));
+                    () => File.Exists(xls) && exportClosed()));
                 Assert.Contains(shown, text => text.Contains(missing));
                 using (FileStream file = File.OpenRead(xls))
                 {
